@@ -1,0 +1,32 @@
+using Caliburn.Micro;
+using ITraveller.ApplicationLogic;
+using ITraveller.Windows.Messages;
+
+namespace ITraveller.Windows.ViewModels
+{
+    /// <summary>
+    /// Authorization is two steps: StartAuthorization must run before EndAuthorization, and
+    /// completion is announced to the whole app after the finish call returns.
+    /// </summary>
+    public class FlickrAuthorizeViewModel:Screen
+    {
+        private FlickrService _flickrService;
+        public FlickrAuthorizeViewModel(FlickrService flickrService)
+        {
+            _flickrService = flickrService;
+        }
+
+        public void StartAuthorization()
+        {
+            _flickrService.StartAuthentication();
+        }
+
+        public void EndAuthorization()
+        {
+            _flickrService.FinishAuthentication();
+            // Published even if FinishAuthentication returns without authorising, since nothing
+            // here checks its outcome.
+            EventAggregatorContainer.EventAggregator.Publish(new FlickrAuthenticationCompleted());
+        }
+    }
+}
