@@ -52,7 +52,7 @@ namespace ITraveller.ApplicationLogic
             var localCategory = category;
             var repository = GenericRepository.GetRepositoryInstance();
             // Single is used, so the category must already exist with this Id.
-            var dbcategory = repository.Single<LocalCategory>(c => c.Id == localCategory.Id);
+            var dbcategory = repository.Single<LocalCategory>(c => c.ID == localCategory.ID);
             dbcategory.CategoryDescription = localCategory.CategoryDescription;
             dbcategory.CategoryName = localCategory.CategoryName;
             // Image data is cleared before the update so only the reference to the thumbnail photo
@@ -72,10 +72,10 @@ namespace ITraveller.ApplicationLogic
         public void RemoveCategory(LocalCategory category)
         {
             var repository = GenericRepository.GetRepositoryInstance();
-            // Photos are collected before the category is deleted, so their CategoryId still
+            // Photos are collected before the category is deleted, so their Category still
             // matches.
-            var photos = repository.Find<Photo>(p => p.CategoryId == category.Id).ToList();
-            category = repository.Single<LocalCategory>(c => c.Id == category.Id);
+            var photos = repository.Find<Photo>(p => p.Category.ID == category.ID).ToList();
+            category = repository.Single<LocalCategory>(c => c.ID == category.ID);
             repository.Delete(category);
             var photoService = new PhotoService();
             for (int i = 0; i < photos.Count; i++)

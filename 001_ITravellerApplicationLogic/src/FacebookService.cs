@@ -120,7 +120,7 @@ namespace ITraveller.ApplicationLogic
                 // at least one comment came back, so an empty fetch keeps the previous
                 // LastCommentTime.
                 var comments = fbCommunicator.GetPhotoComments(facebookConfig, albums,
-                                                                       ref newTime);
+                                                                       out newTime);
                 if(comments.Count > 0)
                 {
                     var userCommentService = new UserCommentService();
@@ -232,7 +232,7 @@ namespace ITraveller.ApplicationLogic
             var repository = GenericRepository.GetRepositoryInstance();
             // A FacebookPhoto shares its Id with the Photo it queues; null is returned when the
             // photo is not queued.
-            var facebookPhoto = repository.First<FacebookPhoto>(f => f.Id == photo.Id);
+            var facebookPhoto = repository.First<FacebookPhoto>(f => f.Id == photo.ImageID);
             if (facebookPhoto != null)
             {
                 return repository.First<FacebookAlbum>((f => f.Id == facebookPhoto.AlbumId));
@@ -248,7 +248,7 @@ namespace ITraveller.ApplicationLogic
         {
             var repository = GenericRepository.GetRepositoryInstance();
             // Matches by the shared Photo Id; every match is deleted.
-            var facebookPhotos = repository.Find<FacebookPhoto>(f => f.Id == photo.Id).ToList();
+            var facebookPhotos = repository.Find<FacebookPhoto>(f => f.Id == photo.ImageID).ToList();
             for (int i = 0; i < facebookPhotos.Count; i++)
             {
                 repository.Delete(facebookPhotos[i]);
@@ -306,7 +306,7 @@ namespace ITraveller.ApplicationLogic
                 {
                     repository.Update(fbPhoto);
                 }
-                else if (photosToFacebook[i].EntityStatus == EntityStatus.New)
+                else if (photosToFacebook[i].EntityStatus == EntityStatus.Added)
                 {
                     repository.Add(fbPhoto);
                 }

@@ -18,7 +18,7 @@ namespace ITraveller.ApplicationLogic
 	/// Service for the photo-sharing side: sign-in, set and photo sync, upload queue and comments,
 	/// all against the repository from GenericRepository.GetRepositoryInstance().
 	/// </summary>
-	public class FlickrService
+	public class FlickrService : IFlickrService
 	{
 		#region Private Fields
 
@@ -301,10 +301,9 @@ namespace ITraveller.ApplicationLogic
 			{
 				var flickrPhotos = this.GetAllPhotoMarkedForFlickrUpload();
 
-				// Filters through FlickrPhotoSet rather than FlickrSetId, so each queued photo
-				// needs that reference loaded or the lambda throws inside the task.
+				// A queued photo holds its set's id, so it is matched on FlickrSetId.
 				flickrPhotos =
-					flickrPhotos.Where(photo => photo.FlickrPhotoSet.FlickrSetId == flickrSet.FlickrSetId).ToList();
+					flickrPhotos.Where(photo => photo.FlickrSetId == flickrSet.FlickrSetId).ToList();
 
 				return flickrPhotos;
 			});

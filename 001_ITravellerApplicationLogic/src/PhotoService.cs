@@ -20,7 +20,7 @@ namespace ITraveller.ApplicationLogic
     /// Stores, updates and removes local photos and keeps the search index in step with every
     /// change.
     /// </summary>
-    public class PhotoService
+    public class PhotoService : IPhotoService
     {
         #region private fields
 

@@ -22,7 +22,11 @@ namespace ITraveller.ApplicationLogic
 
         public async Task<List<UserPhotoComment>> GetAllPhotoComments(Photo photo)
         {
-            return null;
+            return await Task.Factory.StartNew(() =>
+            {
+                var repository = GenericRepository.GetRepositoryInstance();
+                return repository.Find<UserPhotoComment>(c => c.LocalPhoto != null && c.LocalPhoto.ImageID == photo.ImageID).ToList();
+            });
         }
 
 
@@ -84,7 +88,7 @@ namespace ITraveller.ApplicationLogic
                             {
                                 // A comment whose Flickr photo is not stored, or is not linked to
                                 // a local photo, is skipped without being saved.
-                                flickrPhoto = repository.First<FlickrPhoto>(x => x.flickrPhotoId == userComments[i].LocalPhoto.FlickrId);
+                                flickrPhoto = repository.First<FlickrPhoto>(x => x.FlickrPhotoId == userComments[i].ProviderPhotoId);
 
                                 if (flickrPhoto != null && flickrPhoto.FlickredPhoto != null)
                                 {
@@ -104,7 +108,7 @@ namespace ITraveller.ApplicationLogic
                             {
                                 // A comment whose Facebook photo is not stored, or is not linked
                                 // to a local photo, is skipped without being saved.
-                                facebookPhoto = repository.First<FacebookPhoto>(x => x.facebookPhotoId == userComments[i].LocalPhoto.FacebookId);
+                                facebookPhoto = repository.First<FacebookPhoto>(x => x.FacebookObject_Id == userComments[i].ProviderPhotoId);
 
                                 if (facebookPhoto != null && facebookPhoto.FacebookedPhoto != null)
                                 {

@@ -6,7 +6,7 @@ namespace ITraveller.Domain
     public enum CommentOrgin
     {
         Flickr,
-        FaceBook
+        Facebook
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ namespace ITraveller.Domain
         /// </summary>
         public async Task<List<PhotoMetaData>> GetPhotoMetaData()
         {
-            return await TaskEx.Run(() =>
+            return await Task.Run(() =>
             {
                 // DelayCreation with no cache defers decoding pixels, so only the metadata is read
                 // from the file.

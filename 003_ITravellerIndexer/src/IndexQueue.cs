@@ -44,7 +44,6 @@ namespace ITraveller.Indexer
             // Only a stopped worker is replaced; a running one will pick up the new items itself.
             if (_workerThread.ThreadState == System.Threading.ThreadState.Stopped)
             {
-                _workerThread.Abort();
                 _workerThread = new Thread(WorkerThread);
                 _workerThread.Start();
             }

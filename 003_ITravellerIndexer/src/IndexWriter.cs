@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using Lucene.Net.Documents;
 using Lucene.Net.Store;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.Index;
+using Lucene.Net.Util;
 using Lucene.Net.Search;
 using Lucene.Net.Analysis.Standard;
 
@@ -77,11 +78,16 @@ namespace ITraveller.Indexer
             {
                 Dispose();
             }
-            this._directory = FSDirectory.GetDirectory(_indexPath, this._isCreateNew);
-            this._analyzer = new StandardAnalyzer();
-            this._indexWriter = new Lucene.Net.Index.IndexWriter(_directory, _analyzer, this._isCreateNew);
+            this._directory = FSDirectory.Open(_indexPath);
+            this._analyzer = new StandardAnalyzer(LuceneVersion.LUCENE_30);
             // Segments larger than 100 documents are not merged further.
-            this._indexWriter.SetMaxMergeDocs(100);
+            this._indexWriter = new Lucene.Net.Index.IndexWriter(_directory, new IndexWriterConfig(LuceneVersion.LUCENE_30, _analyzer)
+            {
+                OpenMode = this._isCreateNew ? OpenMode.CREATE : OpenMode.APPEND,
+                MergePolicy = new LogByteSizeMergePolicy { MaxMergeDocs = 100 }
+            });
+            // A new index is written at once, so a search while it fills finds an empty index.
+            if (this._isCreateNew) this._indexWriter.Commit();
         }
 
         internal void WriteToIndex(Document document)
@@ -106,9 +112,9 @@ namespace ITraveller.Indexer
         public void Dispose()
         {
             // Calling Dispose twice throws, since the writer field is null after the first call.
-            this._analyzer.Close();
-            this._indexWriter.Close();
-            this._directory.Close();
+            this._analyzer.Dispose();
+            this._indexWriter.Dispose();
+            this._directory.Dispose();
             this._indexWriter = null;
         }
     }

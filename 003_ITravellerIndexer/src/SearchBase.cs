@@ -80,18 +80,19 @@ namespace ITraveller.Indexer
         /// Gets the search result.
         /// </summary>
         /// <param name="hits">The hits.</param>
+        /// <param name="searcher">The searcher that found them.</param>
         /// <returns></returns>
-        protected List<string> GetSearchResult(Hits hits)
+        protected List<string> GetSearchResult(TopDocs hits, IndexSearcher searcher)
         {
             // Collects only the ImageId stored field of each hit, in hit order;
             // FieldValueInSearchResult is not consulted.
             List<string> strings = new List<string>();
 
-            // Hits.Length() is the total match count, so every matching document is loaded; an
-            // empty result gives an empty list, never null.
-            for (int i = 0; i < hits.Length(); i++)
+            // The search asks for as many hits as the index holds, so every matching document is
+            // loaded; an empty result gives an empty list, never null.
+            for (int i = 0; i < hits.ScoreDocs.Length; i++)
             {
-                Document document = hits.Doc(i);
+                Document document = searcher.Doc(hits.ScoreDocs[i].Doc);
                 // Document.Get returns null if a document lacks a stored ImageId, and that null is
                 // added to the list.
                 strings.Add(document.Get("ImageId"));

@@ -1,8 +1,9 @@
 using System;
 using Lucene.Net.Analysis.Standard;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
 using Lucene.Net.Search;
 using Lucene.Net.Index;
+using Lucene.Net.Util;
 
 namespace ITraveller.Indexer
 {
@@ -22,8 +23,8 @@ namespace ITraveller.Indexer
         {
             // StandardAnalyzer lowercases and tokenizes, so "ImageId:42" parses to a term query on
             // the analyzed ImageId field.
-            var analyzer = new StandardAnalyzer();
-            var queryParser = new QueryParser(defaultField, analyzer);
+            var analyzer = new StandardAnalyzer(LuceneVersion.LUCENE_30);
+            var queryParser = new QueryParser(LuceneVersion.LUCENE_30, defaultField, analyzer);
             // Throws ParseException on malformed input; an empty defaultField means unqualified
             // terms target an empty field name.
             var query = queryParser.Parse(booleanCondition);
@@ -52,7 +53,7 @@ namespace ITraveller.Indexer
                 // the whole term list of Body.
                 Query q = new WildcardQuery(new Term("Body", "*" + searchItems[i].Trim() + "*"));
                 // SHOULD clauses make the query an OR: a photo matches if any term matches.
-                booleanQuery.Add(q, BooleanClause.Occur.SHOULD);
+                booleanQuery.Add(q, Occur.SHOULD);
             }
             return booleanQuery;
         }

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Lucene.Net.Analysis.Standard;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.Index;
 using Lucene.Net.Search;
+using Lucene.Net.Store;
 
 namespace ITraveller.Indexer
 {
@@ -33,10 +34,10 @@ namespace ITraveller.Indexer
             {
                 // A new searcher is opened on each call, so each search sees the index as
                 // committed at that moment.
-                is2 = new IndexSearcher(IndexLocation);
-                Hits hits = is2.Search(query);
+                is2 = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(IndexLocation)));
+                TopDocs hits = is2.Search(query, int.MaxValue);
 
-                List<string> strings = GetSearchResult(hits);
+                List<string> strings = GetSearchResult(hits, is2);
                 return strings;
             }
             catch (Exception ex)
@@ -47,7 +48,7 @@ namespace ITraveller.Indexer
             finally
             {
                 // Closing in finally releases the index files even when the search throws.
-                if (is2 != null) is2.Close();
+                if (is2 != null) is2.IndexReader.Dispose();
             }
         }
 

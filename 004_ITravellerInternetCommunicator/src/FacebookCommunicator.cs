@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Dynamic;
 using System.IO;
 using System.Net;
@@ -93,7 +94,7 @@ namespace ITraveller.InternetCommunicator
                 // differently shaped response throws and is logged and rethrown below.
                 var result = (JsonArray)fb.Query("select aid,name,object_id,link from album where owner=me()");
                 var albums = new List<FacebookAlbum>();
-                string imgurlFormat = "https://graph.facebook.com/{0}/picture?access_token={1}";
+                string imgurlFormat = ConfigurationSettings.AppSettings["FacebookAlbumPictureUrl"] ?? "https://graph.facebook.com/{0}/picture?access_token={1}";
                 foreach (JsonObject obj in (List<object>)result)
                 {
                     var album = new FacebookAlbum();
@@ -108,8 +109,8 @@ namespace ITraveller.InternetCommunicator
                         //save the thumbnail
                         var imageClient = new WebClient();
                         // Builds the cover picture address from the album object id and the access
-                        // token.
-                        var imageUrl = new Uri(string.Format(imgurlFormat, album.Id, facebookConfig.AccessToken));
+                        // token; a relative address is resolved against the working directory.
+                        var imageUrl = new Uri(new Uri(Environment.CurrentDirectory + Path.DirectorySeparatorChar), string.Format(imgurlFormat, album.Id, facebookConfig.AccessToken));
                         // A failed download is not caught here, so it ends the whole listing
                         // through the outer handler; only a failure while saving the image is
                         // logged and skipped.

@@ -6,6 +6,7 @@ using ITraveller.Domain;
 using System.Diagnostics;
 using ITraveller.Utils.Logging;
 using System.Configuration;
+using ActivityEvent = FlickrNet.ActivityEvent;
 
 namespace ITraveller.InternetCommunicator
 {
@@ -57,7 +58,7 @@ namespace ITraveller.InternetCommunicator
             string authenticationURL = flickrTemp.AuthCalcUrl(flickrConfig.Frob, AuthLevel.Write);
 
             //Launch a browser window so the user can authenticate.
-            Process.Start(authenticationURL);
+            Process.Start(new ProcessStartInfo(authenticationURL) { UseShellExecute = true });
 
             return flickrConfig;
 
@@ -241,7 +242,7 @@ namespace ITraveller.InternetCommunicator
                 {
                     UserPhotoComment userComment = new UserPhotoComment();
 
-                    userComment.CommentOrgin = CommentOrgin.ServiceProvider;
+                    userComment.CommentOrgin = CommentOrgin.Flickr;
                     userComment.ProviderPhotoId = item.Id;
                     userComment.ProviderCommentId = activity.CommentId;
                     userComment.DateAdded = activity.DateAdded.ToString();
