@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using ITraveller.ApplicationLogic.Helpers;
 using ITraveller.Domain;
 using ITraveller.Windows.Messages;
 using System.Linq;

@@ -6,6 +6,7 @@ using ITraveller.Utils.Logging;
 using ITraveller.Windows.Messages;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Collections.ObjectModel;
 using System.Reactive.Linq;
 using System.Windows;
@@ -17,6 +18,7 @@ namespace ITraveller.Windows.ViewModels
     /// Album pane. It subscribes to the event aggregator so it can reload the list once sign-in
     /// completes.
     /// </summary>
+    [Export(typeof(IRightPainView))]
     public class FacebookAlbumViewModel : Screen, IRightPainView, IHandle<FacebookAuthenticationCompleted>
     {
         #region Member Variables

@@ -71,7 +71,7 @@ namespace ITraveller.Windows.ViewModels
 
         #region Privates
         /// <summary>
-        /// Loaded photos are marked Modified, so saving writes them back as existing entries.
+        /// Loaded photos are marked Updated, so saving writes them back as existing entries.
         /// </summary>
         public void LoadPhotosToUpload(FacebookAlbum album)
         {
@@ -83,7 +83,7 @@ namespace ITraveller.Windows.ViewModels
             items.Subscribe(fa =>
             {
                 fa = fa.LoadThumbnail();
-                fa.EntityStatus = EntityStatus.Modified;
+                fa.EntityStatus = EntityStatus.Updated;
                 MarkedForFacebookUpload.Add(fa);
             });
         }
@@ -91,7 +91,7 @@ namespace ITraveller.Windows.ViewModels
 
         #region Public
         /// <summary>
-        /// Drops are accepted only once an album is selected; the new entry is tagged New and
+        /// Drops are accepted only once an album is selected; the new entry is tagged Added and
         /// belongs to that album.
         /// </summary>
         public void PhotoDropped(DragEventArgs e)
@@ -100,11 +100,12 @@ namespace ITraveller.Windows.ViewModels
             if (photo != null && _selectedFacebookAlbum != null)
             {
                 var facebookPhoto = new FacebookPhoto();
+                facebookPhoto.Id = photo.ImageID;
                 facebookPhoto.FacebookedPhoto = photo;
                 facebookPhoto.Description = photo.Description;
                 facebookPhoto.AlbumId = _selectedFacebookAlbum.Id;
                 facebookPhoto.IsNewlyAdded = true;
-                facebookPhoto.EntityStatus = EntityStatus.New;
+                facebookPhoto.EntityStatus = EntityStatus.Added;
                 facebookPhoto.LoadThumbnail();
 
                 MarkedForFacebookUpload.Add(facebookPhoto);

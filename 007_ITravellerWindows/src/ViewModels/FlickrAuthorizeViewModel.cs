@@ -10,8 +10,8 @@ namespace ITraveller.Windows.ViewModels
     /// </summary>
     public class FlickrAuthorizeViewModel:Screen
     {
-        private FlickrService _flickrService;
-        public FlickrAuthorizeViewModel(FlickrService flickrService)
+        private IFlickrService _flickrService;
+        public FlickrAuthorizeViewModel(IFlickrService flickrService)
         {
             _flickrService = flickrService;
         }

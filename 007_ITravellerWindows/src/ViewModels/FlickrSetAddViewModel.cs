@@ -33,12 +33,12 @@ namespace ITraveller.Windows.ViewModels
         {
             FlickrSet newSet = new FlickrSet();
             newSet.FlickrSetTitle = this.Title;
+            newSet.Description = this.Description;
             newSet.IsPendingToCreate = true;
             newSet.FlickrSetId = Guid.NewGuid().ToString();
             FlickrService service = new FlickrService();
             service.CreateFlickrSet(newSet);
-            // Subscribers are notified after CreateFlickrSet returns; Description is not copied to
-            // the new set.
+            // Subscribers are notified after CreateFlickrSet returns.
             EventAggregatorContainer.EventAggregator.Publish(new NewFlickrSetAdded(newSet));
         }
         #endregion

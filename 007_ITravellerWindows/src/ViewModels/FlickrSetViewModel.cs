@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Linq;
+using System.Reactive.Linq;
 using Caliburn.Micro;
 using ITraveller.Utils;
 using System.Collections.ObjectModel;
@@ -16,6 +18,7 @@ namespace ITraveller.Windows.ViewModels
     /// <summary>
     /// Lists the user's Flickr sets and drives sync, authorisation and set creation.
     /// </summary>
+    [Export(typeof(IRightPainView))]
     public class FlickrSetViewModel : Screen, IRightPainView,
                                       IHandle<FlickrAuthenticationCompleted>,
                                       IHandle<NewFlickrSetAdded>

@@ -121,9 +121,9 @@ namespace ITraveller.Windows.ViewModels
             {
                 p.LoadThumbnail();
                 p.PhotoThumbNail = p.PhotoThumbNail;
-                // Loaded photos are marked UnModified so that saving them again does not count as
-                // a change.
-                p.EntityStatus = EntityStatus.UnModified;
+                // Loaded photos are marked Updated so that saving them again writes back the stored
+                // entries.
+                p.EntityStatus = EntityStatus.Updated;
                 MarkedForFlickrUpload.Add(p);
             });
         }
@@ -139,7 +139,7 @@ namespace ITraveller.Windows.ViewModels
             if (droppedData != null)
             {
                 // A dropped photo starts with the source photo's title and description.
-                // IsNewlyAdded and EntityStatus.New let RemoveFromBasket and the save tell it
+                // IsNewlyAdded and EntityStatus.Added let RemoveFromBasket and the save tell it
                 // apart from stored photos. This needs a selected set first, since its id is read
                 // from _selectedFlickrSet.
                 var flickredPhoto = new FlickrPhoto
@@ -149,7 +149,7 @@ namespace ITraveller.Windows.ViewModels
                                             FlickrTitle = droppedData.Title,
                                             FlickrSetId = _selectedFlickrSet.FlickrSetId,
                                             IsNewlyAdded = true, 
-                                            EntityStatus = EntityStatus.New
+                                            EntityStatus = EntityStatus.Added
                                         };
                 flickredPhoto.LoadThumbnail();
                 MarkedForFlickrUpload.Add(flickredPhoto);

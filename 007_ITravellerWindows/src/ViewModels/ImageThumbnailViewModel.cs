@@ -80,13 +80,16 @@ namespace ITraveller.Windows.ViewModels
 
         public void Handle(PhototsAddedToExistingCategory message)
         {
-            // Only the category on screen gets new thumbnails. Other categories pick up their
-            // photos when they are next loaded.
-            if (_currentCategory.Equals(message.GetCategory()))
+            // Only the category on screen gets new thumbnails. Other categories, or all of them
+            // when none is shown yet, pick up their photos when they are next loaded.
+            if (_currentCategory != null && _currentCategory.Equals(message.GetCategory()))
             {
-                // The selection is cleared here, and the empty completion callback below means no
-                // thumbnail is selected automatically afterwards.
-                _prevPhoto.EmptyPreviewImage();
+                // The selection, if any, is cleared here, and the empty completion callback below
+                // means no thumbnail is selected automatically afterwards.
+                if (_prevPhoto != null)
+                {
+                    _prevPhoto.EmptyPreviewImage();
+                }
                 _prevPhoto = null;
                 List<Photo> newPhotos = message.GetNewPhotos();
                 IObservable<Photo> Photos = newPhotos.ToObservable();

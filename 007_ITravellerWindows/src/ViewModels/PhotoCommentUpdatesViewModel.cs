@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using Caliburn.Micro;
 using ITraveller.Domain;
 using ITraveller.Windows.Messages;
-using ITraveller.Domain.Common;
 
 namespace ITraveller.Windows.ViewModels
 {

@@ -5,6 +5,7 @@ using ITraveller.Windows.Messages;
 using ITraveller.ApplicationLogic;
 using System;
 using System.Collections.Generic;
+using System.Reactive.Linq;
 
 namespace ITraveller.Windows.ViewModels
 {

@@ -6,9 +6,7 @@ using ITraveller.Domain;
 using System.Reactive.Linq;
 using ITraveller.ApplicationLogic;
 using System.Windows;
-using ITraveller.Domain.Common;
 using Caliburn.Micro;
-using ITraveller.Domain.Repository;
 
 namespace ITraveller.Windows.ViewModels
 {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using ITraveller.ApplicationLogic;
 using ITraveller.Domain;
-using ITraveller.Domain.Common;
 using ITraveller.Utils;
 using ITraveller.Utils.Logging;
 using ITraveller.Windows.Messages;

@@ -1,5 +1,7 @@
 using System.Windows.Controls;
 using System.Windows;
+using System.Windows.Input;
+using ITraveller.Domain;
 
 namespace ITraveller.Windows.Views
 {
@@ -13,6 +15,19 @@ namespace ITraveller.Windows.Views
             // Loads the XAML. The Thumbnails list binds by name to the view model's Thumbnails
             // collection.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Moving the mouse with the left button down drags the selected photo, which the upload
+        /// baskets take on drop.
+        /// </summary>
+        private void Thumbnails_MouseMove(object sender, MouseEventArgs e)
+        {
+            var photo = Thumbnails.SelectedItem as Photo;
+            if (e.LeftButton == MouseButtonState.Pressed && photo != null)
+            {
+                DragDrop.DoDragDrop(Thumbnails, photo, DragDropEffects.Copy);
+            }
         }
     }
 }
