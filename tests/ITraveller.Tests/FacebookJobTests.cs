@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using ITraveller.ApplicationLogic;
+using ITraveller.Domain;
+using Xunit;
+
+namespace ITraveller.Tests
+{
+    public class FacebookJobTests : JobTest
+    {
+        /// <summary>The address behind one of the links on the stand-in's sign-in page.</summary>
+        private static Uri Link(Uri loginPage, string text)
+        {
+            var page = File.ReadAllText(loginPage.LocalPath);
+            return new Uri(Regex.Match(page, "<a href=\"([^\"]*)\">" + text + "</a>").Groups[1].Value.Replace("&amp;", "&"));
+        }
+
+        /// <summary>An account holding one album, with its picture, one user and the given rows.</summary>
+        private static void WriteAccount(string photos, string comments)
+        {
+            var account = JsonNode.Parse(File.ReadAllText("FacebookStandIn/account.json"));
+            account["Tables"] = JsonNode.Parse("{\"album\":[{\"aid\":\"1\",\"name\":\"Trip\",\"object_id\":\"100\",\"link\":\"x\"},"
+                + "{\"aid\":\"2\",\"name\":\"Profile Pictures\",\"object_id\":\"101\",\"link\":\"x\"}],"
+                + "\"user\":[{\"uid\":\"5\",\"name\":\"Ann\"}],\"photo\":[" + photos + "],\"comment\":[" + comments + "]}");
+            File.WriteAllText("FacebookStandIn/account.json", account.ToJsonString());
+            File.WriteAllBytes("FacebookStandIn/100.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+        }
+
+        /// <summary>Waits for the sync that a sign-in starts without awaiting it.</summary>
+        private static FacebookConfig WaitForSync(DateTime after)
+        {
+            for (int i = 0; i < 100 && Repository.GetAll<FacebookConfig>().Single().LastSynced <= after; i++)
+            {
+                Thread.Sleep(100);
+            }
+            return Repository.GetAll<FacebookConfig>().Single();
+        }
+
+        [Fact]
+        public void SignInStoresOneConfigAndReportsDenial()
+        {
+            var service = new FacebookService();
+            var loginPage = service.GetAuthenticationUri();
+            WriteAccount("", "");
+
+            Assert.False(service.IsAuthenticationCompleted(new Uri("http://localhost/elsewhere")));
+            var denied = Assert.Throws<Exception>(() => service.IsAuthenticationCompleted(Link(loginPage, "Deny")));
+            Assert.Equal("The user denied the request.", denied.Message);
+            Assert.Empty(Repository.GetAll<FacebookConfig>());
+
+            var approve = Link(loginPage, "Approve");
+            Assert.True(service.IsAuthenticationCompleted(approve));
+            Assert.Contains(WaitForSync(DateTime.MinValue).AccessToken, approve.Query);
+            var synced = Repository.GetAll<FacebookConfig>().Single().LastSynced;
+
+            var secondApprove = Link(service.GetAuthenticationUri(), "Approve");
+            Assert.True(service.IsAuthenticationCompleted(secondApprove));
+            Assert.Contains(WaitForSync(synced).AccessToken, secondApprove.Query);
+        }
+
+        [Fact]
+        public async Task SynchronizeListsAlbumsBringsCommentsAndUploadsTheQueue()
+        {
+            var approve = Link(new FacebookService().GetAuthenticationUri(), "Approve");
+            var config = new FacebookConfig { AccessToken = approve.Query.Split('=')[1] };
+            Repository.Add(config);
+            WriteAccount("{\"object_id\":\"200\",\"pid\":\"1_200\",\"aid\":\"1\"}",
+                "{\"id\":\"c1\",\"object_id\":\"200\",\"fromid\":\"5\",\"text\":\"Great\",\"time\":\"1765700000\"}");
+            var uploaded = NewPhoto("uploaded.jpg");
+            var queued = NewPhoto("queued.jpg", description: "At the beach");
+            Import("Trip", uploaded, queued);
+            Repository.Add(new FacebookPhoto { Id = uploaded.ImageID, FacebookedPhoto = uploaded, AlbumId = "100", FacebookObject_Id = "200", IsUploaded = true });
+            Repository.Add(new FacebookPhoto { Id = queued.ImageID, FacebookedPhoto = queued, AlbumId = "100", Description = queued.Description });
+
+            await new FacebookService().Synchronize(config);
+
+            Assert.Equal(new[] { "Trip" }, Repository.GetAll<FacebookAlbum>().Select(a => a.AlbumName));
+            var comment = Assert.Single(Repository.GetAll<UserPhotoComment>());
+            Assert.Equal("Ann", comment.CommentedUserName);
+            Assert.Same(uploaded, comment.LocalPhoto);
+            Assert.Equal(1765700000, config.LastCommentTime);
+            var photo = Repository.Single<FacebookPhoto>(p => p.Id == queued.ImageID);
+            Assert.True(photo.IsUploaded);
+            Assert.NotNull(photo.FacebookObject_Id);
+            Assert.Equal("1_" + photo.FacebookObject_Id, photo.FacebookId);
+            Assert.Empty(new FacebookService().GetFacebookMarkedPhotos());
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using ITraveller.ApplicationLogic;
+using ITraveller.Domain;
+using ITraveller.Indexer;
+using ITraveller.Utils.Exceptions;
+using ITraveller.Windows.Messages;
+using Xunit;
+
+namespace ITraveller.Tests
+{
+    public class PhotoJobTests : JobTest
+    {
+        [Fact]
+        public async Task ImportedPhotosAreListedByCategoryAfterReopening()
+        {
+            var category = Import("Rome", NewPhoto("a.jpg"), NewPhoto("b.jpg"));
+            Import("Paris", NewPhoto("c.jpg"));
+
+            Repository.Dispose();
+
+            var categories = await new CategoryService().GetAllCategoriesAsync();
+            Assert.Equal(new[] { "Rome", "Paris" }, categories.Select(c => c.CategoryName));
+            var rome = categories.Single(c => c.ID == category.ID);
+            var photos = await new PhotoService().GetPhotosByCategory(rome);
+            Assert.Equal(new[] { "a.jpg", "b.jpg" }, photos.Select(p => p.ImageName));
+            Assert.Same(rome, photos[0].Category);
+        }
+
+        [Fact]
+        public async Task SearchFindsPhotosByTitleDescriptionFileNameAndCategory()
+        {
+            var photo = NewPhoto("IMG_0042.jpg", "Colosseum by night", "ancient arena");
+            Import("Rome", photo, NewPhoto("other.jpg", "Fountain"));
+
+            Assert.Single(await Search("zebra;COLOSS", 1));
+            Assert.Single(await Search("arena", 1));
+            Assert.Single(await Search("0042", 1));
+            Assert.Equal(2, (await Search("rome", 2)).Count);
+            Assert.Empty(await Search("zebra", 0));
+
+            // Indexing the photo again replaces its document.
+            photo.Title = "Colosseum at dawn";
+            IndexQueue.Add(photo);
+            Assert.Single(await Search("dawn", 1));
+            var hits = await Search("0042", 1);
+            Assert.Equal(photo.ImageID, Assert.Single(hits).ImageID);
+        }
+
+        [Fact]
+        public void RemovingAQueuedPhotoNeedsForceAndClearsBothQueues()
+        {
+            var photo = NewPhoto("a.jpg");
+            var category = Import("Rome", photo, NewPhoto("b.jpg"));
+            var flickrSet = new FlickrSet { FlickrSetId = "set-1", FlickrSetTitle = "Alps" };
+            var album = new FacebookAlbum { Id = "100", AlbumName = "Trip" };
+            Repository.Add(flickrSet);
+            Repository.Add(album);
+            Repository.Add(new FlickrPhoto { FlickredPhoto = photo, FlickrSetId = flickrSet.FlickrSetId });
+            Repository.Add(new FacebookPhoto { Id = photo.ImageID, FacebookedPhoto = photo, AlbumId = album.Id });
+            var service = new PhotoService();
+
+            var error = Assert.Throws<PhotoQueueRemovalException>(() => service.RemovePhoto(photo, false));
+            Assert.Contains("Flickr Set 'Alps' and Facebook Album 'Trip'", error.Message);
+            Assert.Equal(2, Repository.GetAll<Photo>().Count);
+
+            service.RemovePhoto(photo, true);
+            Assert.Empty(Repository.GetAll<FlickrPhoto>());
+            Assert.Empty(Repository.GetAll<FacebookPhoto>());
+            Assert.Equal(new[] { "b.jpg" }, Repository.GetAll<Photo>().Select(p => p.ImageName));
+
+            new CategoryService().RemoveCategory(category);
+            Assert.Empty(Repository.GetAll<LocalCategory>());
+            Assert.Empty(Repository.GetAll<Photo>());
+        }
+
+        [Fact]
+        public async Task NewCommentsAreSavedOnceCountedAndAnnounced()
+        {
+            var photo = NewPhoto("a.jpg");
+            var other = NewPhoto("b.jpg");
+            Import("Rome", photo, other);
+            Repository.Add(new FlickrPhoto { FlickredPhoto = photo, FlickrPhotoId = "900", IsUploadedToFlickr = true });
+            Repository.Add(new FacebookPhoto { Id = other.ImageID, FacebookedPhoto = other, FacebookObject_Id = "200", IsUploaded = true });
+            var recorder = new Recorder();
+            EventAggregatorContainer.EventAggregator.Subscribe(recorder);
+            var service = new UserCommentService();
+
+            service.SaveUserComments(new List<UserPhotoComment> { Comment(CommentOrgin.Flickr, "900", "Lovely"), Comment(CommentOrgin.Facebook, "200", "Great") });
+            service.SaveUserComments(new List<UserPhotoComment> { Comment(CommentOrgin.Flickr, "900", "Lovely"), Comment(CommentOrgin.Flickr, "404", "Lost") });
+
+            Assert.Equal(2, Repository.GetAll<UserPhotoComment>().Count);
+            Assert.Equal(1, photo.CommentCount);
+            Assert.Equal(2, Assert.Single(recorder.Messages).GetNewComments().Count);
+            var comments = await service.GetAllPhotoComments(photo);
+            Assert.Equal("Lovely", Assert.Single(comments).Comment);
+        }
+
+        private static UserPhotoComment Comment(CommentOrgin origin, string providerPhotoId, string text)
+        {
+            return new UserPhotoComment { CommentOrgin = origin, ProviderPhotoId = providerPhotoId, Comment = text, CommentedUserName = "ann", DateAdded = "1/12/2026" };
+        }
+
+        private class Recorder : IHandle<NewCommentsAdded>
+        {
+            public readonly List<NewCommentsAdded> Messages = new List<NewCommentsAdded>();
+
+            public void Handle(NewCommentsAdded message)
+            {
+                Messages.Add(message);
+            }
+        }
+    }
+}
