@@ -34,7 +34,7 @@ namespace Facebook
         {
             var account = SignedInAccount();
             var match = AlbumPhotos.Match(path);
-            if (method != HttpMethod.Post || !match.Success)
+            if (!match.Success)
             {
                 throw new FacebookApiException("Unsupported call: " + method + " " + path);
             }

@@ -7,9 +7,7 @@ namespace Facebook
 {
     public enum HttpMethod
     {
-        Get,
-        Post,
-        Delete
+        Post
     }
 
     public class JsonArray : List<object>

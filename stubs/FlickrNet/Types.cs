@@ -7,10 +7,7 @@ namespace FlickrNet
 {
     public enum AuthLevel
     {
-        None,
-        Read,
-        Write,
-        Delete
+        Write
     }
 
     public enum ActivityEventType
