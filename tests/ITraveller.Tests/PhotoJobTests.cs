@@ -34,7 +34,11 @@ namespace ITraveller.Tests
         public async Task SearchFindsPhotosByTitleDescriptionFileNameAndCategory()
         {
             var photo = NewPhoto("IMG_0042.jpg", "Colosseum by night", "ancient arena");
-            Import("Rome", photo, NewPhoto("other.jpg", "Fountain"));
+            var other = NewPhoto("other.jpg", "Fountain");
+            // Ids that share groups, which an index must not take for the same photo.
+            photo.ImageID = Guid.Parse("aaaaaaaa-1111-4111-8111-" + Guid.NewGuid().ToString("N").Substring(0, 12));
+            other.ImageID = Guid.Parse("bbbbbbbb-1111-4111-8111-" + Guid.NewGuid().ToString("N").Substring(0, 12));
+            Import("Rome", photo, other);
 
             Assert.Single(await Search("zebra;COLOSS", 1));
             Assert.Single(await Search("arena", 1));
@@ -48,6 +52,7 @@ namespace ITraveller.Tests
             Assert.Single(await Search("dawn", 1));
             var hits = await Search("0042", 1);
             Assert.Equal(photo.ImageID, Assert.Single(hits).ImageID);
+            Assert.Single(await Search("fountain", 1));
         }
 
         [Fact]
