@@ -104,14 +104,7 @@ namespace FlickrNet
             foreach (var photo in SignedInAccount().Photos.Where(p => p.Activity.Count > 0))
             {
                 var item = new ActivityItem { Id = photo.Id };
-                item.Events.AddRange(photo.Activity.Select(a => new ActivityEvent
-                {
-                    CommentId = a.CommentId,
-                    DateAdded = a.DateAdded,
-                    EventType = a.EventType,
-                    Value = a.Value,
-                    UserName = a.UserName
-                }));
+                item.Events.AddRange(photo.Activity);
                 items.Add(item);
             }
             return items;
@@ -198,16 +191,7 @@ namespace FlickrNet
             public string Description { get; set; }
             public string Tags { get; set; }
             public bool IsPublic { get; set; }
-            public List<AccountActivity> Activity { get; set; } = new List<AccountActivity>();
-        }
-
-        private class AccountActivity
-        {
-            public ActivityEventType EventType { get; set; }
-            public string CommentId { get; set; }
-            public DateTime DateAdded { get; set; }
-            public string Value { get; set; }
-            public string UserName { get; set; }
+            public List<ActivityEvent> Activity { get; set; } = new List<ActivityEvent>();
         }
 
         private class AccountSet
