@@ -51,10 +51,9 @@ namespace ITraveller.ApplicationLogic
                     repository.Update(existingFacebookConfig);
                 }
                 // The stored config is passed when one exists, so sync updates the row already in
-                // the repository. The returned task is not awaited; sync runs on while the
-                // completion event is published.
-                Synchronize(existingFacebookConfig ?? facebookConfig);
-                EventAggregatorContainer.EventAggregator.Publish(new FacebookAuthenticationCompleted());
+                // the repository. The completion event is published once the sync has finished.
+                Synchronize(existingFacebookConfig ?? facebookConfig).ContinueWith(t =>
+                    EventAggregatorContainer.EventAggregator.Publish(new FacebookAuthenticationCompleted()));
                 return true;
             }
             return false;
@@ -219,8 +218,8 @@ namespace ITraveller.ApplicationLogic
         public List<FacebookPhoto> GetFacebookMarkedPhotos(FacebookAlbum album)
         {
             var repository = GenericRepository.GetRepositoryInstance();
-            // Returns every photo of the album, uploaded or not.
-            var facebookMarkedPhotos = repository.Find<FacebookPhoto>(f => f.AlbumId == album.Id).ToList();
+            // Returns the album's photos not yet uploaded.
+            var facebookMarkedPhotos = repository.Find<FacebookPhoto>(f => f.AlbumId == album.Id && f.IsUploaded == false).ToList();
             return facebookMarkedPhotos;
         }
 
@@ -231,8 +230,8 @@ namespace ITraveller.ApplicationLogic
         {
             var repository = GenericRepository.GetRepositoryInstance();
             // A FacebookPhoto shares its Id with the Photo it queues; null is returned when the
-            // photo is not queued.
-            var facebookPhoto = repository.First<FacebookPhoto>(f => f.Id == photo.ImageID);
+            // photo is not queued or already uploaded.
+            var facebookPhoto = repository.First<FacebookPhoto>(f => f.Id == photo.ImageID && f.IsUploaded == false);
             if (facebookPhoto != null)
             {
                 return repository.First<FacebookAlbum>((f => f.Id == facebookPhoto.AlbumId));

@@ -253,7 +253,7 @@ namespace ITraveller.ApplicationLogic
 			IRepository repo = GenericRepository.GetRepositoryInstance();
 			// Only photos still waiting for upload count; photos that are already uploaded give
 			// null.
-			var matchingPhoto = repo.First<FlickrPhoto>(fPhoto => fPhoto.FlickredPhoto.ImageID == photo.ImageID && !fPhoto.IsUploadedToFlickr);
+			var matchingPhoto = repo.First<FlickrPhoto>(fPhoto => !fPhoto.IsUploadedToFlickr && fPhoto.FlickredPhoto.ImageID == photo.ImageID);
 
 			if (matchingPhoto != null)
 			{
@@ -329,7 +329,7 @@ namespace ITraveller.ApplicationLogic
 		{
 			IRepository repo = GenericRepository.GetRepositoryInstance();
 			// Removes only queue entries not yet uploaded; records of uploaded photos stay.
-			var photoBelongToCurrentPhoto = repo.Find<FlickrPhoto>(fPhoto => fPhoto.FlickredPhoto.ImageID == photo.ImageID && fPhoto.IsUploadedToFlickr == false).ToList();
+			var photoBelongToCurrentPhoto = repo.Find<FlickrPhoto>(fPhoto => fPhoto.IsUploadedToFlickr == false && fPhoto.FlickredPhoto.ImageID == photo.ImageID).ToList();
 
 			for (int i = 0; i < photoBelongToCurrentPhoto.Count; i++)
 			{

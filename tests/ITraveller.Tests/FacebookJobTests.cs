@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Caliburn.Micro;
 using ITraveller.ApplicationLogic;
 using ITraveller.Domain;
+using ITraveller.Windows.Messages;
 using Xunit;
 
 namespace ITraveller.Tests
@@ -31,10 +34,21 @@ namespace ITraveller.Tests
             File.WriteAllBytes("FacebookStandIn/100.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
         }
 
-        /// <summary>Waits for the sync that a sign-in starts without awaiting it.</summary>
-        private static FacebookConfig WaitForSync(DateTime after)
+        /// <summary>Records how many albums are stored when a sign-in's completion message comes.</summary>
+        private class SignInRecorder : IHandle<FacebookAuthenticationCompleted>
         {
-            for (int i = 0; i < 100 && Repository.GetAll<FacebookConfig>().Single().LastSynced <= after; i++)
+            public readonly List<int> AlbumCounts = new List<int>();
+
+            public void Handle(FacebookAuthenticationCompleted message)
+            {
+                AlbumCounts.Add(Repository.GetAll<FacebookAlbum>().Count);
+            }
+        }
+
+        /// <summary>Waits for the message that the sync a sign-in starts has finished.</summary>
+        private static FacebookConfig WaitForSync(SignInRecorder recorder, int messages)
+        {
+            for (int i = 0; i < 100 && recorder.AlbumCounts.Count < messages; i++)
             {
                 Thread.Sleep(100);
             }
@@ -45,6 +59,8 @@ namespace ITraveller.Tests
         public void SignInStoresOneConfigAndReportsDenial()
         {
             var service = new FacebookService();
+            var recorder = new SignInRecorder();
+            EventAggregatorContainer.EventAggregator.Subscribe(recorder);
             var loginPage = service.GetAuthenticationUri();
             WriteAccount("", "");
 
@@ -55,12 +71,12 @@ namespace ITraveller.Tests
 
             var approve = Link(loginPage, "Approve");
             Assert.True(service.IsAuthenticationCompleted(approve));
-            Assert.Contains(WaitForSync(DateTime.MinValue).AccessToken, approve.Query);
-            var synced = Repository.GetAll<FacebookConfig>().Single().LastSynced;
+            Assert.Contains(WaitForSync(recorder, 1).AccessToken, approve.Query);
 
             var secondApprove = Link(service.GetAuthenticationUri(), "Approve");
             Assert.True(service.IsAuthenticationCompleted(secondApprove));
-            Assert.Contains(WaitForSync(synced).AccessToken, secondApprove.Query);
+            Assert.Contains(WaitForSync(recorder, 2).AccessToken, secondApprove.Query);
+            Assert.Equal(new[] { 1, 1 }, recorder.AlbumCounts);
         }
 
         [Fact]
@@ -77,9 +93,11 @@ namespace ITraveller.Tests
             Repository.Add(new FacebookPhoto { Id = uploaded.ImageID, FacebookedPhoto = uploaded, AlbumId = "100", FacebookObject_Id = "200", IsUploaded = true });
             Repository.Add(new FacebookPhoto { Id = queued.ImageID, FacebookedPhoto = queued, AlbumId = "100", Description = queued.Description });
 
-            await new FacebookService().Synchronize(config);
+            var service = new FacebookService();
+            await service.Synchronize(config);
 
-            Assert.Equal(new[] { "Trip" }, Repository.GetAll<FacebookAlbum>().Select(a => a.AlbumName));
+            var album = Assert.Single(Repository.GetAll<FacebookAlbum>());
+            Assert.Equal("Trip", album.AlbumName);
             var comment = Assert.Single(Repository.GetAll<UserPhotoComment>());
             Assert.Equal("Ann", comment.CommentedUserName);
             Assert.Same(uploaded, comment.LocalPhoto);
@@ -88,7 +106,9 @@ namespace ITraveller.Tests
             Assert.True(photo.IsUploaded);
             Assert.NotNull(photo.FacebookObject_Id);
             Assert.Equal("1_" + photo.FacebookObject_Id, photo.FacebookId);
-            Assert.Empty(new FacebookService().GetFacebookMarkedPhotos());
+            Assert.Empty(service.GetFacebookMarkedPhotos());
+            Assert.Empty(service.GetFacebookMarkedPhotos(album));
+            Assert.Null(service.IsPhotoInUploadQueue(uploaded));
         }
     }
 }

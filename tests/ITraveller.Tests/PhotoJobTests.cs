@@ -59,23 +59,31 @@ namespace ITraveller.Tests
         public void RemovingAQueuedPhotoNeedsForceAndClearsBothQueues()
         {
             var photo = NewPhoto("a.jpg");
-            var category = Import("Rome", photo, NewPhoto("b.jpg"));
+            var uploaded = NewPhoto("c.jpg");
+            var category = Import("Rome", photo, NewPhoto("b.jpg"), uploaded);
             var flickrSet = new FlickrSet { FlickrSetId = "set-1", FlickrSetTitle = "Alps" };
             var album = new FacebookAlbum { Id = "100", AlbumName = "Trip" };
             Repository.Add(flickrSet);
             Repository.Add(album);
             Repository.Add(new FlickrPhoto { FlickredPhoto = photo, FlickrSetId = flickrSet.FlickrSetId });
             Repository.Add(new FacebookPhoto { Id = photo.ImageID, FacebookedPhoto = photo, AlbumId = album.Id });
+            Repository.Add(new FlickrPhoto { FlickredPhoto = uploaded, FlickrPhotoId = "900", IsUploadedToFlickr = true });
             var service = new PhotoService();
 
             var error = Assert.Throws<PhotoQueueRemovalException>(() => service.RemovePhoto(photo, false));
             Assert.Contains("Flickr Set 'Alps' and Facebook Album 'Trip'", error.Message);
-            Assert.Equal(2, Repository.GetAll<Photo>().Count);
+            Assert.Equal(3, Repository.GetAll<Photo>().Count);
 
             service.RemovePhoto(photo, true);
-            Assert.Empty(Repository.GetAll<FlickrPhoto>());
             Assert.Empty(Repository.GetAll<FacebookPhoto>());
-            Assert.Equal(new[] { "b.jpg" }, Repository.GetAll<Photo>().Select(p => p.ImageName));
+            Assert.Equal(new[] { "b.jpg", "c.jpg" }, Repository.GetAll<Photo>().Select(p => p.ImageName));
+
+            // An uploaded photo is not queued; its Flickr record stays, without its photo once reopened.
+            service.RemovePhoto(uploaded, false);
+            service.RemovePhoto(uploaded, true);
+            Repository.Dispose();
+            service.RemovePhoto(Repository.Single<Photo>(p => p.ImageName == "b.jpg"), false);
+            Assert.True(Assert.Single(Repository.GetAll<FlickrPhoto>()).IsUploadedToFlickr);
 
             new CategoryService().RemoveCategory(category);
             Assert.Empty(Repository.GetAll<LocalCategory>());

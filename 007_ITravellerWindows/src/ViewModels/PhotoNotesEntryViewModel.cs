@@ -114,12 +114,12 @@ namespace ITraveller.Windows.ViewModels
         {
             PhotoService photoService = new PhotoService();
             photoService.UpdatePhoto(_previewViewModel.CurrentPhoto());
-            _previewViewModel.IsNoteEntryVisible = Visibility.Hidden;
+            _previewViewModel.IsNoteEntryVisible = Visibility.Collapsed;
         }
 
         public void Close()
         {
-            _previewViewModel.IsNoteEntryVisible = Visibility.Hidden;
+            _previewViewModel.IsNoteEntryVisible = Visibility.Collapsed;
         }
 
 

@@ -18,13 +18,14 @@ namespace ITraveller.Windows.Views
         }
 
         /// <summary>
-        /// Moving the mouse with the left button down drags the selected photo, which the upload
-        /// baskets take on drop.
+        /// Moving the mouse with the left button down over an item drags the selected photo, which
+        /// the upload baskets take on drop.
         /// </summary>
         private void Thumbnails_MouseMove(object sender, MouseEventArgs e)
         {
             var photo = Thumbnails.SelectedItem as Photo;
-            if (e.LeftButton == MouseButtonState.Pressed && photo != null)
+            if (e.LeftButton == MouseButtonState.Pressed && photo != null
+                && ItemsControl.ContainerFromElement(Thumbnails, (DependencyObject)e.OriginalSource) != null)
             {
                 DragDrop.DoDragDrop(Thumbnails, photo, DragDropEffects.Copy);
             }
