@@ -59,9 +59,12 @@ namespace ITraveller.ApplicationLogic
             // is stored.
             dbcategory.CategoryThumbNail = null;
             dbcategory.ThumbNailFromPhoto = localCategory.ThumbNailFromPhoto;
-            // ThumbNailFromPhoto must not be null here, or this line throws.
-            dbcategory.ThumbNailFromPhoto.ThumbnailImage = null;
-            dbcategory.ThumbNailFromPhoto.PreviewImage = null;
+            // A category may have no thumbnail photo.
+            if (dbcategory.ThumbNailFromPhoto != null)
+            {
+                dbcategory.ThumbNailFromPhoto.ThumbnailImage = null;
+                dbcategory.ThumbNailFromPhoto.PreviewImage = null;
+            }
 
             repository.Update<LocalCategory>(dbcategory);
         }

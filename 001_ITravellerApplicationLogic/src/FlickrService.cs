@@ -78,8 +78,8 @@ namespace ITraveller.ApplicationLogic
 					SyncSetList(auth, repo, communicator);
 					SyncFlickrSets(auth, communicator, repo);
 					SyncComments(auth, communicator, repo);
-					// Reached only if every step returned; steps that catch their own errors still
-					// let this stamp be written.
+					// Reached only if every step returned; a step that fails logs and rethrows, so
+					// a failed sync writes no stamp.
 					auth.LastSynced = DateTime.Now.ToString();
 					repo.Update(auth);
 					return 1;
@@ -95,8 +95,9 @@ namespace ITraveller.ApplicationLogic
 		}
 
 		/// <summary>
-		/// Replaces all local sets with the remote list. A null config or a failed authentication
-		/// check throws; errors during the replace are only logged.
+		/// Replaces the local sets, but those still pending creation, with the remote list. A null
+		/// config or a failed authentication check throws; errors during the replace are logged and
+		/// rethrown.
 		/// </summary>
 		private void SyncSetList(FlickrConfig config, IRepository repo, FlickrCommunicator communicator)
 		{
@@ -109,17 +110,18 @@ namespace ITraveller.ApplicationLogic
 				try
 				{
 					var records =
-						repo.GetAll<FlickrSet>().ToList();
-					// Deletion happens before the remote fetch, so a fetch that fails leaves the
-					// local set table empty until the next sync.
-					repo.Delete<FlickrSet>(records);
+						repo.GetAll<FlickrSet>().Where(set => !set.IsPendingToCreate).ToList();
+					// The remote fetch comes before the deletion, so a fetch that fails leaves the
+					// local sets as they were.
 					var setLists = communicator.GetFlickrSet(config);
+					repo.Delete<FlickrSet>(records);
 					repo.Add(setLists);
 				}
 				catch (Exception ex)
 				{
 					m_logger.LogInfo("SyncSetList - Sync Failed.");
 					m_logger.LogError(ex);
+					throw;
 				}
 
 			}
@@ -158,6 +160,7 @@ namespace ITraveller.ApplicationLogic
 			{
 				m_logger.LogInfo("Sync - Sync Failed.");
 				m_logger.LogError(ex);
+				throw;
 			}
 		}
 
@@ -182,8 +185,8 @@ namespace ITraveller.ApplicationLogic
 
 		/// <summary>
 		/// Uploads every photo not yet uploaded and saves the state the communicator returns for
-		/// each. A null config or a failed authentication check throws; upload errors are only
-		/// logged.
+		/// each. A null config or a failed authentication check throws; upload errors are logged
+		/// and rethrown.
 		/// </summary>
 		private void SyncFlickrSets(FlickrConfig config, FlickrCommunicator communicator, IRepository repo)
 		{
@@ -207,6 +210,7 @@ namespace ITraveller.ApplicationLogic
 				{
 					m_logger.LogInfo("SyncFlickrSet - Sync Failed.");
 					m_logger.LogError(ex);
+					throw;
 				}
 
 
@@ -437,13 +441,18 @@ namespace ITraveller.ApplicationLogic
 
 				IRepository repo = GenericRepository.GetRepositoryInstance();
 
-				// Adds a new config each time; the readers take only the first one found.
+				// The readers take only the first config found, so the new one replaces any earlier
+				// ones and keeps their last sync time.
+				var oldConfigs = repo.GetAll<FlickrConfig>().ToList();
+				this.m_config.LastSynced = oldConfigs.Select(config => config.LastSynced).FirstOrDefault();
+				repo.Delete<FlickrConfig>(oldConfigs);
 				repo.Add(this.m_config);
 			}
 			catch (Exception ex)
 			{
 				m_logger.LogInfo("Authentication Failed.");
 				m_logger.LogError(ex);
+				throw;
 			}
 
 

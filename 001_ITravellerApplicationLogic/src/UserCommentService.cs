@@ -171,9 +171,9 @@ namespace ITraveller.ApplicationLogic
 
                         if (photoToUpdate != null)
                         {
-                            // The count written is the number of new comments for that photo in
-                            // this batch. For example, two new comments give 2.
-                            photoToUpdate.CommentCount = photoIdAndCommentCount[photoId];
+                            // The new comments for that photo in this batch are added to its
+                            // count. For example, two new comments on a photo with 1 give 3.
+                            photoToUpdate.CommentCount += photoIdAndCommentCount[photoId];
 
                             repository.Update<Photo>(photoToUpdate);
 

@@ -83,13 +83,13 @@ namespace ITraveller.Domain
                 BitmapSource bmpSource = jpgDecoder.Frames[0];
 
                 //Create a file from bitmapsource
-                FileStream fs = new FileStream("./FacebookThumbnails/" + Id + ".jpeg", FileMode.Create);
+                using FileStream fs = new FileStream("./FacebookThumbnails/" + Id + ".jpeg", FileMode.Create);
                 JpegBitmapEncoder newEncoder = new JpegBitmapEncoder();
                 newEncoder.Frames.Add(BitmapFrame.Create(bmpSource));
                 newEncoder.Save(fs);
                 newEncoder.Frames.Clear();
                 newEncoder = null;
-                // The stream is closed only when no exception is thrown before this point.
+                // The stream is also closed when an exception is thrown before this point.
                 fs.Close(); //Close the stream right here
 
             }

@@ -164,13 +164,13 @@ namespace ITraveller.Domain
                 var directoryInfo = new DirectoryInfo("./FlickrThumbnails");
                 currentPath = directoryInfo.FullName;
 
-                var wc = new WebClient();
-                Stream stream = wc.OpenRead(FlickrSetThumbnailUrl);
+                using var wc = new WebClient();
+                using Stream stream = wc.OpenRead(FlickrSetThumbnailUrl);
                 var decoder = new JpegBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                 BitmapSource s = decoder.Frames[0];
                 // Uses the same relative folder and file name that GetFlickrSetThumbnailPath
                 // resolves, so loading finds the saved file.
-                var filestream = new FileStream("./FlickrThumbnails/" + GetThumbnailFileTitle() + ".jpeg", FileMode.Create);
+                using var filestream = new FileStream("./FlickrThumbnails/" + GetThumbnailFileTitle() + ".jpeg", FileMode.Create);
                 var encoder = new JpegBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(s));
                 encoder.Save(filestream);

@@ -204,15 +204,17 @@ namespace ITraveller.Domain
         }
 
         /// <summary>
-        /// The stream is disposed before any BeginInit or EndInit, so the returned image has not
-        /// decoded anything.
+        /// The image is decoded on load, before the stream is disposed.
         /// </summary>
         public BitmapImage ConvertByteArrayToBitMapImage(byte[] imageByteArray)
         {
             BitmapImage biImg = new BitmapImage();
             using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(imageByteArray))
             {
+                biImg.BeginInit();
+                biImg.CacheOption = BitmapCacheOption.OnLoad;
                 biImg.StreamSource = memoryStream;
+                biImg.EndInit();
             }
 
             return biImg;

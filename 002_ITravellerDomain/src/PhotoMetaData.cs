@@ -30,7 +30,7 @@ namespace ITraveller.Domain
 
         /// <summary>
         /// The properties below read _metaData, so they return meaningful values only after this
-        /// call has loaded it; on a fresh instance GetMetaInfo yields null and ExposureMode throws.
+        /// call has loaded it; on a fresh instance GetMetaInfo yields null.
         /// </summary>
         public async Task<List<PhotoMetaData>> GetPhotoMetaData()
         {
@@ -81,9 +81,8 @@ namespace ITraveller.Domain
         {
             get
             {
-                // Calls GetQuery directly, bypassing GetMetaInfo, so it throws if _metaData is
-                // null rather than falling back to Unknown.
-                var exposureMode = (ushort?)_metaData.GetQuery("/app1/ifd/exif/subifd:{uint=34850}");
+                // Goes through GetMetaInfo, so missing metadata falls back to Unknown.
+                var exposureMode = (ushort?)GetMetaInfo("/app1/ifd/exif/subifd:{uint=34850}");
 
                 switch (exposureMode)
                 {

@@ -41,9 +41,8 @@ namespace ITraveller.Indexer
                 // A space separates each part so adjacent words do not fuse into one token.
                 body.Append(" " + (photo.Description == null ? string.Empty : photo.Description));
                 body.Append(" " + (photo.ImageName));
-                // Throws if Category is null; the outer catch then leaves body with only the parts
-                // appended so far.
-                body.Append(" " + photo.Category.CategoryName);
+                // A photo with no category adds no category name.
+                body.Append(" " + (photo.Category == null ? string.Empty : photo.Category.CategoryName));
                 try
                 {
                     // Each linked-source lookup has its own catch so a failure there still lets

@@ -20,7 +20,10 @@ namespace ITraveller.Indexer
         private static Queue<Photo> _queue;
         private static ManualResetEvent _enqueuedEvent;
         private static Thread _workerThread;
-        private static bool _terminate = true;
+        /// <summary>
+        /// True once the worker has closed its writer and ended; read and set under lock(_queue).
+        /// </summary>
+        private static bool _terminate = false;
         private static Photo _currentPhoto;
         private static ILogger _logger;
         /// <summary>
@@ -38,14 +41,18 @@ namespace ITraveller.Indexer
 
         public static void RestartThread()
         {
-            // Removes a leftover write.lock so a new IndexWriter can open after a writer that was
-            // not closed.
-            DeleteIfWriteLockExist();
-            // Only a stopped worker is replaced; a running one will pick up the new items itself.
-            if (_workerThread.ThreadState == System.Threading.ThreadState.Stopped)
+            lock (_queue)
             {
-                _workerThread = new Thread(WorkerThread);
-                _workerThread.Start();
+                // Only a stopped worker is replaced; a running one will pick up the new items itself.
+                if (_terminate)
+                {
+                    // Removes a leftover write.lock so a new IndexWriter can open after a writer that
+                    // was not closed.
+                    DeleteIfWriteLockExist();
+                    _terminate = false;
+                    _workerThread = new Thread(WorkerThread);
+                    _workerThread.Start();
+                }
             }
         }
 
@@ -155,8 +162,6 @@ namespace ITraveller.Indexer
         /// </summary>
         private static void WorkerThread()
         {
-            // Unused by the shown code beyond this flag being set at start and end.
-            _terminate = false;
             string errorMessage = string.Empty;
             IndexWriter writer = null;
             try
@@ -177,6 +182,7 @@ namespace ITraveller.Indexer
             {
                 // Any error stops this run; items still queued wait until the next Add restarts
                 // the worker.
+                errorMessage = ex.Message;
                 _logger.LogInfo("Error while indexing data in worker thread");
                 _logger.LogError(ex);
             }
@@ -185,7 +191,16 @@ namespace ITraveller.Indexer
                 // Disposing commits the writes and releases the write lock for the next run.
                 if(writer!=null) writer.Dispose(); 
             }
-            _terminate = true;
+            lock (_queue)
+            {
+                _terminate = true;
+                // An Add while the writer was closing found this worker still running, so its
+                // items are picked up now, unless this run stopped on an error.
+                if (_queue.Count > 0 && errorMessage == string.Empty)
+                {
+                    RestartThread();
+                }
+            }
         }
         #endregion
     }

@@ -47,9 +47,11 @@ namespace ITraveller.Indexer
             set { _isCreateNew = value; }
         }
 
-        public IndexWriter()
+        /// <summary>
+        /// Opens the program's index folder, which IndexQueue and SearchPhoto use as well.
+        /// </summary>
+        public IndexWriter() : this("./SearchIndex")
         {
-            Initialize();
         }
 
         /// <summary>

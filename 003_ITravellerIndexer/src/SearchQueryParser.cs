@@ -42,9 +42,9 @@ namespace ITraveller.Indexer
             // at index time.
             searchString = searchString.ToLower();
             string[] separator = { ";" };
-            // Empty segments are dropped, so "paris;;rome;" yields two terms; all-separator input
-            // gives a query with no clauses.
-            var searchItems = searchString.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+            // Segments are trimmed and empty ones dropped, so "paris;; rome; " yields two terms;
+            // all-separator input gives a query with no clauses.
+            var searchItems = searchString.Split(separator, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             var booleanQuery = new BooleanQuery();
             //loop start
             for (int i = 0; i < searchItems.Length; i++)

@@ -107,7 +107,7 @@ namespace ITraveller.InternetCommunicator
 
                    
                         //save the thumbnail
-                        var imageClient = new WebClient();
+                        using var imageClient = new WebClient();
                         // Builds the cover picture address from the album object id and the access
                         // token; a relative address is resolved against the working directory.
                         var imageUrl = new Uri(new Uri(Environment.CurrentDirectory + Path.DirectorySeparatorChar), string.Format(imgurlFormat, album.Id, facebookConfig.AccessToken));
@@ -163,9 +163,9 @@ namespace ITraveller.InternetCommunicator
                 var userIdsToSearch = new StringBuilder();
                 orClause = string.Empty;
                 var photoComments = new List<UserPhotoComment>();
-                // Stays 0 when no comment parses, so lastCommentTime comes back as 0 in that case
-                // rather than keeping the previous value.
-                double maxCommnetTime = 0;
+                // Starts at the stored time, so lastCommentTime keeps the previous value when no
+                // comment parses.
+                double maxCommnetTime = facebookConfig.LastCommentTime;
                 foreach (dynamic obj in result)
                 {
                     try

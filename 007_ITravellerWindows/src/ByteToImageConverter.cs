@@ -39,6 +39,7 @@ namespace ITraveller.Windows
             {
                 ms.Position = 0;
                 image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
                 image.StreamSource = ms;
                 image.EndInit();
                 image.Freeze();

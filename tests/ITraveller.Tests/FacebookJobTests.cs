@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Caliburn.Micro;
 using ITraveller.ApplicationLogic;
 using ITraveller.Domain;
+using ITraveller.InternetCommunicator;
 using ITraveller.Windows.Messages;
 using Xunit;
 
@@ -102,6 +103,9 @@ namespace ITraveller.Tests
             Assert.Equal("Ann", comment.CommentedUserName);
             Assert.Same(uploaded, comment.LocalPhoto);
             Assert.Equal(1765700000, config.LastCommentTime);
+            // A fetch with no newer comment reports the stored time.
+            new FacebookCommunicator().GetPhotoComments(config, new List<FacebookAlbum> { album }, out var lastCommentTime);
+            Assert.Equal(1765700000, lastCommentTime);
             var photo = Repository.Single<FacebookPhoto>(p => p.Id == queued.ImageID);
             Assert.True(photo.IsUploaded);
             Assert.NotNull(photo.FacebookObject_Id);

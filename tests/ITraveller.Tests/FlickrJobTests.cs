@@ -5,24 +5,31 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using ITraveller.ApplicationLogic;
 using ITraveller.Domain;
-using ITraveller.InternetCommunicator;
 using Xunit;
 
 namespace ITraveller.Tests
 {
     public class FlickrJobTests : JobTest
     {
-        /// <summary>
-        /// Signs in as FlickrService.FinishAuthentication does, with a frob that the stand-in
-        /// issued; StartAuthentication would open a browser, which this machine lacks.
-        /// </summary>
+        static FlickrJobTests()
+        {
+            // Sign-in opens the stand-in's page with the desktop's opener, which this machine
+            // lacks; this one opens nothing.
+            var folder = Path.Combine(Path.GetTempPath(), "itraveller-opener-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var opener = Path.Combine(folder, "xdg-open");
+            File.WriteAllText(opener, "#!/bin/sh\n");
+            File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserExecute);
+            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+        }
+
+        /// <summary>Signs in as the authorization dialog does: Start, then End Authorization.</summary>
         private static FlickrConfig SignIn()
         {
-            var config = new FlickrConfig { APIKey = "key", SharedSecret = "secret" };
-            config.Frob = new FlickrNet.Flickr(config.APIKey, config.SharedSecret).AuthGetFrob();
-            config = new FlickrCommunicator().AuthenticateComplete(config);
-            Repository.Add(config);
-            return config;
+            var service = new FlickrService();
+            service.StartAuthentication();
+            service.FinishAuthentication();
+            return Repository.GetAll<FlickrConfig>().Single();
         }
 
         [Fact]
@@ -32,9 +39,16 @@ namespace ITraveller.Tests
             Assert.False(service.IsAuthenticatedWithFlickr());
             Assert.Equal(0, await service.SyncWithFlickr());
 
-            SignIn();
+            var first = SignIn();
 
             Assert.True(new FlickrService().IsAuthenticatedWithFlickr());
+
+            // Signing in again replaces the stored sign-in and keeps its last sync time.
+            first.LastSynced = "1/12/2026";
+            Repository.Update(first);
+            var second = SignIn();
+            Assert.NotEqual(first.AuthToken, second.AuthToken);
+            Assert.Equal("1/12/2026", second.LastSynced);
         }
 
         [Fact]
@@ -55,12 +69,15 @@ namespace ITraveller.Tests
             var pendingSet = new FlickrSet { FlickrSetId = localSetId, FlickrSetTitle = "Alps", Description = "Summer", IsPendingToCreate = true };
             var service = new FlickrService();
             service.CreateFlickrSet(pendingSet);
+            // A set with nothing queued yet stays pending through the sync.
+            service.CreateFlickrSet(new FlickrSet { FlickrSetId = Guid.NewGuid().ToString(), FlickrSetTitle = "Empty", IsPendingToCreate = true });
             Repository.Add(new FlickrPhoto { FlickredPhoto = first, FlickrSetId = pendingSet.FlickrSetId, FlickrTitle = "First" });
             Repository.Add(new FlickrPhoto { FlickredPhoto = second, FlickrSetId = pendingSet.FlickrSetId });
 
             Assert.Equal(1, await service.SyncWithFlickr());
 
-            var set = Assert.Single(Repository.GetAll<FlickrSet>());
+            Assert.True(Repository.Single<FlickrSet>(s => s.FlickrSetTitle == "Empty").IsPendingToCreate);
+            var set = Assert.Single(Repository.GetAll<FlickrSet>(), s => s.FlickrSetTitle != "Empty");
             Assert.Equal("Alps", set.FlickrSetTitle);
             Assert.False(set.IsPendingToCreate);
             Assert.NotEqual(localSetId, set.FlickrSetId);

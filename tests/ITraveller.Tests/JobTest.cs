@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ITraveller.ApplicationLogic;
 using ITraveller.Domain;
-using ITraveller.Indexer;
 using ITraveller.Persistance;
 using ITraveller.Windows.Messages;
 using Xunit;
@@ -81,7 +80,6 @@ namespace ITraveller.Tests
         {
             for (int i = 0; i < 100; i++)
             {
-                IndexQueue.RestartThread();
                 try
                 {
                     var found = await new SearchPhotoService().SearchForPhoto(text);

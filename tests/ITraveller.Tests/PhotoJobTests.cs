@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Caliburn.Micro;
@@ -45,6 +47,7 @@ namespace ITraveller.Tests
             Assert.Single(await Search("0042", 1));
             Assert.Equal(2, (await Search("rome", 2)).Count);
             Assert.Empty(await Search("zebra", 0));
+            Assert.Empty(await Search("zebra; ", 0));
 
             // Indexing the photo again replaces its document.
             photo.Title = "Colosseum at dawn";
@@ -110,6 +113,35 @@ namespace ITraveller.Tests
             Assert.Equal(2, Assert.Single(recorder.Messages).GetNewComments().Count);
             var comments = await service.GetAllPhotoComments(photo);
             Assert.Equal("Lovely", Assert.Single(comments).Comment);
+
+            // A later batch adds to the photo's count.
+            service.SaveUserComments(new List<UserPhotoComment> { Comment(CommentOrgin.Flickr, "900", "Still lovely") });
+            Assert.Equal(2, photo.CommentCount);
+        }
+
+        [Fact]
+        public async Task APhotoQueuedWhileTheIndexWorkerStopsIsIndexed()
+        {
+            var photo = NewPhoto("a.jpg");
+            Import("Rome", photo);
+            await Search("rome", 1);
+            // Each photo is queued just after the worker has committed, while it may be closing.
+            for (int i = 0; i < 30; i++)
+            {
+                var commit = Commit();
+                IndexQueue.Add(photo);
+                var watch = Stopwatch.StartNew();
+                while (Commit() == commit)
+                {
+                    Assert.True(watch.ElapsedMilliseconds < 3000, "The photo queued in round " + i + " was not indexed.");
+                }
+            }
+        }
+
+        /// <summary>The index's commit files, which change with every commit.</summary>
+        private static string Commit()
+        {
+            return string.Join(",", Directory.GetFiles("SearchIndex", "segments_*"));
         }
 
         private static UserPhotoComment Comment(CommentOrgin origin, string providerPhotoId, string text)

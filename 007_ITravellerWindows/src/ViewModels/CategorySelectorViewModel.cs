@@ -195,8 +195,14 @@ namespace ITraveller.Windows.ViewModels
                 }
                 else
                 {
-                    // With IsExistingCategory set, SelectedExistingCategory is used as it stands.
+                    // With IsExistingCategory set, SelectedExistingCategory is used, and nothing is
+                    // saved until one is chosen.
                     category = SelectedExistingCategory;
+                    if (category == null)
+                    {
+                        MessageBox.Show("Select an existing category to add the photos to.");
+                        return;
+                    }
                 }
 
                 PhotoService photoService = new PhotoService();

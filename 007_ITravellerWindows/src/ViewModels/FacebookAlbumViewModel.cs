@@ -92,16 +92,17 @@ namespace ITraveller.Windows.ViewModels
         #region Public Methods
         /// <summary>
         /// This is async void, so callers cannot await it and exceptions must be handled here. The
-        /// collection is cleared before fetching so a reload never duplicates albums.
+        /// collection is cleared once the fetch returns, so overlapping reloads never duplicate
+        /// albums.
         /// </summary>
         public async void LoadFacebookAlbums()
         {
             try
             {
                 ShowHideBusyStatus(true);
-                ClearThumbnailCollection();
                 FacebookService facebookService = new FacebookService();
                 List<FacebookAlbum> facebookAlbumList = await facebookService.GetAllFacebookAlbums();
+                ClearThumbnailCollection();
 
                 IObservable<FacebookAlbum> asyncFacebookAlbumList = facebookAlbumList.ToObservable();
                 // Each album is added through a dispatcher call, and the spinner is hidden only
@@ -120,6 +121,7 @@ namespace ITraveller.Windows.ViewModels
             {
                 _logger.LogInfo("Error while loading facebook albums");
                 _logger.LogError(ex);
+                ShowHideBusyStatus(false);
                 MessageDialog.Show("An error while loading Facebook Albums");
             }            
         }

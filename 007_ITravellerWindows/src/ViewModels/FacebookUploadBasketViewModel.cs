@@ -192,6 +192,8 @@ namespace ITraveller.Windows.ViewModels
                 if (MessageBox.Show("Do you want to proceed without saving your changes?", "Save Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     _isDirty = false;
+                    // Pending removals belong to the album being left.
+                    removedPhotos.Clear();
                     MarkedForFacebookUpload.Clear();
                     _selectedFacebookAlbum = message.GetSelectedAlbum();
                     LoadPhotosToUpload(message.GetSelectedAlbum());

@@ -24,8 +24,8 @@ namespace ITraveller.Windows.ViewModels
         public void EndAuthorization()
         {
             _flickrService.FinishAuthentication();
-            // Published even if FinishAuthentication returns without authorising, since nothing
-            // here checks its outcome.
+            // Published only when FinishAuthentication returns; a failed sign-in throws before
+            // this.
             EventAggregatorContainer.EventAggregator.Publish(new FlickrAuthenticationCompleted());
         }
     }

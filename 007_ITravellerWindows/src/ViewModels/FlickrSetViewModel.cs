@@ -132,7 +132,7 @@ namespace ITraveller.Windows.ViewModels
         {
             base.OnViewLoaded(view);
 
-            FlickrSets.Clear();
+            ClearThumbnailCollection();
             LoadFlickrSets();
         }
 
@@ -164,6 +164,7 @@ namespace ITraveller.Windows.ViewModels
             {
                 _logger.LogInfo("Error while loading Flickr sets");
                 _logger.LogError(ex);
+                ShowHideBusyStatus(false);
                 MessageDialog.Show("An Error while loading Flickr Sets");
             }
         }
@@ -217,10 +218,13 @@ namespace ITraveller.Windows.ViewModels
             }
             catch (Exception ex)
             {
-                // On failure the loading indicator stays visible; only the button is re-enabled.
+                // On failure the loading indicator is hidden, the button re-enabled and the user
+                // told.
+                IsLoadingVisible = Visibility.Collapsed;
                 IsSynchronizeEnabled = true;
                 _logger.LogInfo("Error while Syncing to flickr, from UI");
                 _logger.LogError(ex);
+                MessageDialog.Show("An error while syncing with Flickr");
             }
         }
 

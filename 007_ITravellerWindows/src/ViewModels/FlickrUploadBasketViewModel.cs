@@ -51,7 +51,16 @@ namespace ITraveller.Windows.ViewModels
             }
         }
 
-        public Visibility IsPhotoDescriptionVisible { get; set; }
+        private Visibility _isPhotoDescriptionVisible;
+        public Visibility IsPhotoDescriptionVisible
+        {
+            get { return _isPhotoDescriptionVisible; }
+            set
+            {
+                _isPhotoDescriptionVisible = value;
+                NotifyOfPropertyChange(() => IsPhotoDescriptionVisible);
+            }
+        }
 
         public ObservableCollection<FlickrPhoto> MarkedForFlickrUpload { get; private set; }
 
@@ -96,7 +105,7 @@ namespace ITraveller.Windows.ViewModels
                 _isDirty = true;
                 if (_selectedFlickrPhoto != null)
                 {
-                    _selectedFlickrPhoto.IsPublic = value;
+                    _selectedFlickrPhoto.IsPublic = !value;
                 }
                 NotifyOfPropertyChange(() => PrivateChecked);
             }
@@ -136,12 +145,12 @@ namespace ITraveller.Windows.ViewModels
         {
             // Drops that carry no Photo are ignored and leave the basket unchanged.
             var droppedData = e.Data.GetData(typeof (Photo)) as Photo;
-            if (droppedData != null)
+            if (droppedData != null && _selectedFlickrSet != null)
             {
                 // A dropped photo starts with the source photo's title and description.
                 // IsNewlyAdded and EntityStatus.Added let RemoveFromBasket and the save tell it
-                // apart from stored photos. This needs a selected set first, since its id is read
-                // from _selectedFlickrSet.
+                // apart from stored photos. Drops are accepted only once a set is selected, since
+                // its id is read from _selectedFlickrSet.
                 var flickredPhoto = new FlickrPhoto
                                         {
                                             FlickredPhoto = droppedData,
@@ -161,13 +170,16 @@ namespace ITraveller.Windows.ViewModels
         public void ImageSelectionChanged(object selectedPhoto)
         {
             // Any object that is not a FlickrPhoto clears the selection, and the editing fields
-            // keep their last values.
+            // keep their last values. Showing a photo's values is no edit, so the dirty flag is
+            // kept as it was.
             _selectedFlickrPhoto = selectedPhoto as FlickrPhoto;
             if (_selectedFlickrPhoto!=null)
             {
+                var isDirty = _isDirty;
                 FlickrPhotoTitle = _selectedFlickrPhoto.FlickrTitle;
                 FlickrPhotoDescription = _selectedFlickrPhoto.FlickrDescription;
-                PrivateChecked = _selectedFlickrPhoto.IsPublic;
+                PrivateChecked = !_selectedFlickrPhoto.IsPublic;
+                _isDirty = isDirty;
             }
         }
 

@@ -100,16 +100,29 @@ namespace ITraveller.Windows.ViewModels
         }
 
         /// <summary>
-        /// Because this is async void, callers cannot await it. Exceptions raised inside it do not
-        /// reach the try/catch in Handle.
+        /// Because this is async void, callers cannot await it, and exceptions raised inside it do
+        /// not reach the try/catch in Handle, so it has its own.
         /// </summary>
         public async void LoadPhotosInCategory(LocalCategory category)
         {
-            PhotoService photoService = new PhotoService();
-            List<Photo> photosInCategory = await photoService.GetPhotosByCategory(category);
-            IObservable<Photo> Photos = photosInCategory.ToObservable();
-            // UpdateSelection runs on completion, after every thumbnail has been added.
-            Photos.Subscribe(p => Dispatcher.CurrentDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Action<Photo>(AddThumbnailToCollection),p), UpdateSelection);
+            try
+            {
+                PhotoService photoService = new PhotoService();
+                List<Photo> photosInCategory = await photoService.GetPhotosByCategory(category);
+                // Only the last category asked for is shown, once, even when an earlier load
+                // finishes later.
+                if (!category.Equals(_currentCategory)) return;
+                Thumbnails.Clear();
+                IObservable<Photo> Photos = photosInCategory.ToObservable();
+                // UpdateSelection runs on completion, after every thumbnail has been added.
+                Photos.Subscribe(p => Dispatcher.CurrentDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Action<Photo>(AddThumbnailToCollection),p), UpdateSelection);
+            }
+            catch (System.Exception ex)
+            {
+                _logger.LogInfo("Error while loading photos in ImageThumbNailViewModel");
+                _logger.LogError(ex);
+                MessageBox.Show("Oops something is wrong, pls contact the author");
+            }
         }
 
         private void AddThumbnailToCollection(Photo photo)

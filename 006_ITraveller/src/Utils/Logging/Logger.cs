@@ -554,7 +554,7 @@ namespace ITraveller.Utils.Logging
                     eventLogName = EventLog.LogNameFromSourceName(LOG_ERROR_SOURCE, Environment.MachineName);
                 }
 
-                var eventLog = new EventLog(eventLogName) {Source = LOG_ERROR_SOURCE};
+                using var eventLog = new EventLog(eventLogName) {Source = LOG_ERROR_SOURCE};
                 // Failure entries are written at Warning level.
                 eventLog.WriteEntry(message, EventLogEntryType.Warning);
             }

@@ -29,8 +29,8 @@ namespace LORDEREL.ECommerce.Infrastructure.Utility.Logging
         #endregion
 
         /// <summary>
-        /// Values are formatted with ToString, and a null value prints as "Name: null". An
-        /// exception from a getter, or from an indexer property, escapes to the caller.
+        /// Values are formatted with ToString, and a null value prints as "Name: null". Indexer
+        /// properties are skipped; an exception from a getter escapes to the caller.
         /// </summary>
         public static string DisplayObjectProperties(object o)
         {
@@ -38,7 +38,7 @@ namespace LORDEREL.ECommerce.Infrastructure.Utility.Logging
             Type type = o.GetType();
             foreach (System.Reflection.PropertyInfo property in type.GetProperties())
             {
-                if (property.CanRead)
+                if (property.CanRead && property.GetIndexParameters().Length == 0)
                 {
                     object value = property.GetValue(o, null);
                     if (value != null)
