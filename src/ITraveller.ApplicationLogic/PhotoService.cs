@@ -157,7 +157,7 @@ namespace ITraveller.ApplicationLogic
         /// Gets the photos with the given image ids.
         /// </summary>
         /// <param name="imageIds">The image ids.</param>
-        public List<Photo> GetAllPhotosAsync(List<Guid> imageIds)
+        public List<Photo> GetPhotosByImageIds(List<Guid> imageIds)
         {
             var repo = GenericRepository.GetRepositoryInstance();
             var listToReturn = new List<Photo>();

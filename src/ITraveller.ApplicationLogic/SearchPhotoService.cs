@@ -57,7 +57,7 @@ namespace ITraveller.ApplicationLogic
 
                 var pService = new PhotoService();
                 // Hits whose photo has been deleted since indexing are dropped here.
-                return pService.GetAllPhotosAsync(toSearch);
+                return pService.GetPhotosByImageIds(toSearch);
 
             });
             
@@ -83,7 +83,7 @@ namespace ITraveller.ApplicationLogic
 
 
             var pService = new PhotoService();
-            return pService.GetAllPhotosAsync(toSearch);
+            return pService.GetPhotosByImageIds(toSearch);
 
         }
         #endregion

@@ -29,15 +29,15 @@ namespace ITraveller.Indexer
             // The search always uses the semicolon wildcard query over Body; DefaultField is
             // ignored here.
             var query = qp.GetWildCardQuery(BooleanCondition);
-            IndexSearcher is2 = null;
+            IndexSearcher searcher = null;
             try
             {
                 // A new searcher is opened on each call, so each search sees the index as
                 // committed at that moment.
-                is2 = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(IndexLocation)));
-                TopDocs hits = is2.Search(query, int.MaxValue);
+                searcher = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(IndexLocation)));
+                TopDocs hits = searcher.Search(query, int.MaxValue);
 
-                List<string> strings = GetSearchResult(hits, is2);
+                List<string> strings = GetSearchResult(hits, searcher);
                 return strings;
             }
             catch (Exception ex)
@@ -48,7 +48,7 @@ namespace ITraveller.Indexer
             finally
             {
                 // Closing in finally releases the index files even when the search throws.
-                if (is2 != null) is2.IndexReader.Dispose();
+                if (searcher != null) searcher.IndexReader.Dispose();
             }
         }
 

@@ -127,7 +127,7 @@ namespace ITraveller.Windows.ViewModels
         {
              if (args.Data.GetDataPresent(DataFormats.FileDrop, true))
              {
-                string[] files = IsDraggedFilesValid(args);
+                string[] files = GetDroppedFiles(args);
                 // Example: C:\Trips\Rome\a.jpg splits into C:, Trips, Rome, a.jpg, and the
                 // second-to-last part, Rome, becomes the name. The path needs at least one
                 // backslash.
@@ -142,7 +142,7 @@ namespace ITraveller.Windows.ViewModels
         /// <summary>
         /// Returns the dropped paths, or null when the drop holds no file list.
         /// </summary>
-        private string[] IsDraggedFilesValid(DragEventArgs args)
+        private string[] GetDroppedFiles(DragEventArgs args)
         {
             if (args.Data.GetDataPresent(DataFormats.FileDrop, true))
             {
@@ -182,7 +182,7 @@ namespace ITraveller.Windows.ViewModels
         public void Save()
         {
             // Re-reads the drop data, and nothing happens when no files were dropped.
-            _filesDropped = IsDraggedFilesValid(_droppedEvent);
+            _filesDropped = GetDroppedFiles(_droppedEvent);
             if (_filesDropped != null && _filesDropped.Length > 0)
             {
          

@@ -174,9 +174,9 @@ namespace ITraveller.Windows.ViewModels
             // Iterates backwards so that removing by index does not skip items.
             for (int i = FlickrSets.Count - 1; i >= 0; i--)
             {
-                FlickrSet _set = FlickrSets[i];
-                FlickrSets.Remove(_set);
-                _set.Dispose();
+                FlickrSet set = FlickrSets[i];
+                FlickrSets.Remove(set);
+                set.Dispose();
             }
         }
 
@@ -201,10 +201,10 @@ namespace ITraveller.Windows.ViewModels
                 // the sync runs later through the FlickrAuthenticationCompleted handler.
                 if (flickrService.IsAuthenticatedWithFlickr() == false)
                 {
-                    FlickrAuthorizeViewModel _authorizor = new FlickrAuthorizeViewModel(flickrService);
-                    _authorizor.DisplayName = "Flickr Authorization";
+                    FlickrAuthorizeViewModel authorizeViewModel = new FlickrAuthorizeViewModel(flickrService);
+                    authorizeViewModel.DisplayName = "Flickr Authorization";
                     var manager = new Caliburn.Micro.WindowManager();
-                    manager.ShowDialog(_authorizor);
+                    manager.ShowDialog(authorizeViewModel);
                 }
                 else
                 {
@@ -230,11 +230,11 @@ namespace ITraveller.Windows.ViewModels
 
         public void FlickrSetSelectionChanged(object flickrSet)
         {
-            FlickrSet _set = flickrSet as FlickrSet;
-            if (_set != null)
+            FlickrSet set = flickrSet as FlickrSet;
+            if (set != null)
             {
-                FlickrSetChanged _event = new FlickrSetChanged(_set);
-                EventAggregatorContainer.EventAggregator.Publish(_event);
+                FlickrSetChanged setChanged = new FlickrSetChanged(set);
+                EventAggregatorContainer.EventAggregator.Publish(setChanged);
             }
 
         }

@@ -96,9 +96,9 @@ namespace ITraveller.Windows.ViewModels
 
         public void LoadOrginalImage()
         {
-            Photo _photoWithPreview = _photoToView.GetPhotoWithPreviewImage();
-            if (_photoWithPreview.PreviewImage != null)
-                ImageViewer = _photoWithPreview.PreviewImage;
+            Photo photoWithPreview = _photoToView.GetPhotoWithPreviewImage();
+            if (photoWithPreview.PreviewImage != null)
+                ImageViewer = photoWithPreview.PreviewImage;
         }
 
 
@@ -117,13 +117,13 @@ namespace ITraveller.Windows.ViewModels
         /// </summary>
         public void SetCategoryThumbNail()
         {
-            LocalCategory _category = _photoToView.Category;
-            _category.ThumbNailFromPhoto = _photoToView;
+            LocalCategory category = _photoToView.Category;
+            category.ThumbNailFromPhoto = _photoToView;
             
-            CategoryService _categoryService = new CategoryService();
-            _categoryService.UpdateCategory(_category);
+            CategoryService categoryService = new CategoryService();
+            categoryService.UpdateCategory(category);
             // Saving comes before publishing, so listeners see the stored thumbnail.
-            EventAggregatorContainer.EventAggregator.Publish(new LocalCategoryThumbnailChanged(_category));
+            EventAggregatorContainer.EventAggregator.Publish(new LocalCategoryThumbnailChanged(category));
             
         }
 
@@ -177,9 +177,9 @@ namespace ITraveller.Windows.ViewModels
         /// </summary>
         public void FullScreen()
         {
-            PhotoFullScreenViewModel _fullScreenViewModel = new PhotoFullScreenViewModel(_photoToView);
+            PhotoFullScreenViewModel fullScreenViewModel = new PhotoFullScreenViewModel(_photoToView);
             var manager = new Caliburn.Micro.WindowManager();
-            manager.Show(_fullScreenViewModel);
+            manager.Show(fullScreenViewModel);
         }
         #endregion NotesEntry
     }

@@ -32,7 +32,7 @@ namespace ITraveller.Windows.ViewModels
         /// Holds the current selection. Its preview image is emptied when the selection moves away,
         /// and Delete acts on it.
         /// </summary>
-        private Photo _prevPhoto;
+        private Photo _selectedPhoto;
 
         #endregion
 
@@ -86,11 +86,11 @@ namespace ITraveller.Windows.ViewModels
             {
                 // The selection, if any, is cleared here, and the empty completion callback below
                 // means no thumbnail is selected automatically afterwards.
-                if (_prevPhoto != null)
+                if (_selectedPhoto != null)
                 {
-                    _prevPhoto.EmptyPreviewImage();
+                    _selectedPhoto.EmptyPreviewImage();
                 }
-                _prevPhoto = null;
+                _selectedPhoto = null;
                 List<Photo> newPhotos = message.GetNewPhotos();
                 IObservable<Photo> Photos = newPhotos.ToObservable();
                 // Each photo is added through the dispatcher at Background priority, so thumbnail
@@ -142,16 +142,16 @@ namespace ITraveller.Windows.ViewModels
         /// </summary>
         public void ThumbnailSelectionChanged(object selectedItem)
         {
-            // A null or non-Photo selection sets _prevPhoto to null without publishing anything.
+            // A null or non-Photo selection sets _selectedPhoto to null without publishing anything.
             Photo photo = selectedItem as Photo;
-            if (_prevPhoto==null)
-                _prevPhoto = photo;
+            if (_selectedPhoto==null)
+                _selectedPhoto = photo;
             else
             {
                 // The previous preview image is released first, so only the selected photo keeps
                 // one loaded.
-                _prevPhoto.EmptyPreviewImage();
-                _prevPhoto = photo;
+                _selectedPhoto.EmptyPreviewImage();
+                _selectedPhoto = photo;
             }
             if (photo != null)
             {
@@ -170,7 +170,7 @@ namespace ITraveller.Windows.ViewModels
                 {
                     // A PhotoQueueRemovalException from this call marks a photo queued for upload.
                     // Its message is then put into the confirmation prompt.
-                    photoService.RemovePhoto(_prevPhoto, false);
+                    photoService.RemovePhoto(_selectedPhoto, false);
                 }
                 catch (PhotoQueueRemovalException ex)
                 {
@@ -187,8 +187,8 @@ namespace ITraveller.Windows.ViewModels
                     {
                         // Removal with true runs only after the user answers Yes, and the
                         // thumbnail is dropped afterwards.
-                        photoService.RemovePhoto(_prevPhoto, true);
-                        Thumbnails.Remove(_prevPhoto);
+                        photoService.RemovePhoto(_selectedPhoto, true);
+                        Thumbnails.Remove(_selectedPhoto);
                     }
                 }
                 else
@@ -201,8 +201,8 @@ namespace ITraveller.Windows.ViewModels
                         MessageBoxButton.YesNo, MessageBoxImage.Question) ==
                         MessageBoxResult.Yes)
                     {
-                        photoService.RemovePhoto(_prevPhoto,true);
-                        Thumbnails.Remove(_prevPhoto);
+                        photoService.RemovePhoto(_selectedPhoto,true);
+                        Thumbnails.Remove(_selectedPhoto);
                     }
                 }
             }
@@ -214,7 +214,7 @@ namespace ITraveller.Windows.ViewModels
         {
             // Picks the first thumbnail only when nothing is selected, so an existing selection is
             // kept.
-            if (_prevPhoto == null && Thumbnails.Count > 0)
+            if (_selectedPhoto == null && Thumbnails.Count > 0)
             {
                 ThumbnailSelectionChanged(Thumbnails[0]);
             }

@@ -43,9 +43,9 @@ namespace ITraveller.Windows.ViewModels
         public void LoadOrginalImage()
         {
             // If no preview comes back, the thumbnail stays on screen.
-            Photo _photoWithPreview = _photoToView.GetPhotoWithPreviewImage();
-            if (_photoWithPreview.PreviewImage != null)
-                ImageViewer = _photoWithPreview.PreviewImage;
+            Photo photoWithPreview = _photoToView.GetPhotoWithPreviewImage();
+            if (photoWithPreview.PreviewImage != null)
+                ImageViewer = photoWithPreview.PreviewImage;
         }
 
         public BitmapImage ImageViewer

@@ -25,9 +25,9 @@ namespace ITraveller.Windows.Messages
 		public override bool Equals(object obj)
         {
             if (obj == null) return false;
-            FlickrSet elementCollection = obj as FlickrSet;
-            if (elementCollection == null) return false;
-            if (elementCollection.FlickrSetId == _flickrSet.FlickrSetId) return true;
+            FlickrSet flickrSet = obj as FlickrSet;
+            if (flickrSet == null) return false;
+            if (flickrSet.FlickrSetId == _flickrSet.FlickrSetId) return true;
             else return false;
         }
     }
