@@ -28,8 +28,7 @@ namespace ITraveller.ApplicationLogic
             // list is built.
             return await Task.Factory.StartNew(() =>
             {
-                var dbResult = repository.GetAll<LocalCategory>().ToList();
-                return dbResult;
+                return repository.GetAll<LocalCategory>().ToList();
             });
 
 
@@ -49,16 +48,15 @@ namespace ITraveller.ApplicationLogic
         /// </summary>
         public void UpdateCategory(LocalCategory category)
         {
-            var localCategory = category;
             var repository = GenericRepository.GetRepositoryInstance();
             // Single is used, so the category must already exist with this Id.
-            var dbcategory = repository.Single<LocalCategory>(c => c.ID == localCategory.ID);
-            dbcategory.CategoryDescription = localCategory.CategoryDescription;
-            dbcategory.CategoryName = localCategory.CategoryName;
+            var dbcategory = repository.Single<LocalCategory>(c => c.ID == category.ID);
+            dbcategory.CategoryDescription = category.CategoryDescription;
+            dbcategory.CategoryName = category.CategoryName;
             // Image data is cleared before the update so only the reference to the thumbnail photo
             // is stored.
             dbcategory.CategoryThumbNail = null;
-            dbcategory.ThumbNailFromPhoto = localCategory.ThumbNailFromPhoto;
+            dbcategory.ThumbNailFromPhoto = category.ThumbNailFromPhoto;
             // A category may have no thumbnail photo.
             if (dbcategory.ThumbNailFromPhoto != null)
             {

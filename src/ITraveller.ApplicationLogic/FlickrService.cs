@@ -66,8 +66,7 @@ namespace ITraveller.ApplicationLogic
 				try
 				{
 					var communicator = GetFlickrCommunicator();
-					IRepository repo;
-					repo = GenericRepository.GetRepositoryInstance();
+					IRepository repo = GenericRepository.GetRepositoryInstance();
 					// Null when sign-in has never been finished; SyncSetList then throws and the
 					// task yields 0.
 					var auth = repo.GetAll<FlickrConfig>().FirstOrDefault();
@@ -291,8 +290,7 @@ namespace ITraveller.ApplicationLogic
 		/// </summary>
 		public Task<List<FlickrSet>> GetAllFlickrSets()
 		{
-			// The cast chooses the Func overload of StartNew, so the task returns the list.
-			return Task.Factory.StartNew((Func<List<FlickrSet>>) GetListOfFlickrSets);
+			return Task.Factory.StartNew(GetListOfFlickrSets);
 		}
 
 		/// <summary>

@@ -20,7 +20,7 @@ namespace ITraveller.ApplicationLogic
     /// Stores, updates and removes local photos and keeps the search index in step with every
     /// change.
     /// </summary>
-    public class PhotoService : IPhotoService
+    public class PhotoService
     {
         #region private fields
 
@@ -161,7 +161,6 @@ namespace ITraveller.ApplicationLogic
         {
             var repo = GenericRepository.GetRepositoryInstance();
             var listToReturn = new List<Photo>();
-            var newPredicate = PredicateBuilder.False<Photo>();
 
             for (var i = 0; i < imageIds.Count; i++)
             {

@@ -57,7 +57,6 @@ namespace ITraveller.Domain
         {
             try
             {
-                string fileName = string.Empty;
                 //Check if there is a directory for userPhotos
                 if (!Directory.Exists("./FacebookThumbnails"))
                 {
@@ -65,7 +64,7 @@ namespace ITraveller.Domain
                 }
 
                 DirectoryInfo userThumbnails = new DirectoryInfo("./FacebookThumbnails");
-                fileName = userThumbnails.FullName;
+                string fileName = userThumbnails.FullName;
 
                 // This path must match the file written below, since LoadThumnbnailImage reads
                 // from AlbumCover.

@@ -127,13 +127,11 @@ namespace ITraveller.Domain
 
         private string GetFlickrSetThumbnailPath()
         {
-            string currentPath = string.Empty;
             var directoryInfo = new DirectoryInfo("./FlickrThumbnails");
-            currentPath = directoryInfo.FullName;
+            string currentPath = directoryInfo.FullName;
 
             // For example, the title "Rome/2" becomes "<cwd>\FlickrThumbnails\Rome_2.jpeg".
-            var returnPath = string.Format("{0}\\{1}{2}", currentPath, GetThumbnailFileTitle(), ".jpeg");
-            return returnPath;
+            return string.Format("{0}\\{1}{2}", currentPath, GetThumbnailFileTitle(), ".jpeg");
         }
 
         private string GetThumbnailFileTitle()
@@ -156,13 +154,12 @@ namespace ITraveller.Domain
         {
             try
             {
-                string currentPath = string.Empty;
                 if (!Directory.Exists("./FlickrThumbnails"))
                 {
                     Directory.CreateDirectory("./FlickrThumbnails");
                 }
                 var directoryInfo = new DirectoryInfo("./FlickrThumbnails");
-                currentPath = directoryInfo.FullName;
+                string currentPath = directoryInfo.FullName;
 
                 using var wc = new WebClient();
                 using Stream stream = wc.OpenRead(FlickrSetThumbnailUrl);

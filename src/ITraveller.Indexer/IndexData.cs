@@ -23,7 +23,6 @@ namespace ITraveller.Indexer
         /// <returns></returns>
         internal Document GetIndexingData(Photo photo)
         {
-            string id = string.Empty;
             var body = new StringBuilder();
             var doc = new Document();
             try
@@ -33,8 +32,7 @@ namespace ITraveller.Indexer
 
                 // ImageId is analyzed, so deletion by "ImageId:<id>" relies on the same
                 // StandardAnalyzer producing the same token.
-                Field id1 = new Field("ImageId", photo.ImageID.ToString(), Field.Store.YES, Field.Index.ANALYZED, Field.TermVector.YES);
-                doc.Add(id1);
+                doc.Add(new Field("ImageId", photo.ImageID.ToString(), Field.Store.YES, Field.Index.ANALYZED, Field.TermVector.YES));
                 
                 ////Body
                 body.Append((photo.Title == null) ? string.Empty : photo.Title);
@@ -82,8 +80,7 @@ namespace ITraveller.Indexer
             {
             }
             // Body is lowercased here to match the lowercased wildcard terms built at search time.
-            var body1 = new Field("Body", body.ToString().ToLower(), Field.Store.YES, Field.Index.ANALYZED, Field.TermVector.YES);
-            doc.Add(body1);
+            doc.Add(new Field("Body", body.ToString().ToLower(), Field.Store.YES, Field.Index.ANALYZED, Field.TermVector.YES));
 
             return doc;
         }

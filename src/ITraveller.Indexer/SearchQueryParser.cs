@@ -27,8 +27,7 @@ namespace ITraveller.Indexer
             var queryParser = new QueryParser(LuceneVersion.LUCENE_30, defaultField, analyzer);
             // Throws ParseException on malformed input; an empty defaultField means unqualified
             // terms target an empty field name.
-            var query = queryParser.Parse(booleanCondition);
-            return query;
+            return queryParser.Parse(booleanCondition);
         }
         /// <summary>
         /// Returns a booleanQuery , where each item in the ';' delimited search string

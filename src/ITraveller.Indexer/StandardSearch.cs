@@ -37,8 +37,7 @@ namespace ITraveller.Indexer
                 searcher = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(IndexLocation)));
                 TopDocs hits = searcher.Search(query, int.MaxValue);
 
-                List<string> strings = GetSearchResult(hits, searcher);
-                return strings;
+                return GetSearchResult(hits, searcher);
             }
             catch (Exception ex)
             {

@@ -45,8 +45,7 @@ namespace ITraveller.InternetCommunicator
                 { "response_type", "token" },
                 { "scope", requestedFbPermissions},
             };
-            Uri redirectUri = fbOAuthCient.GetLoginUrl(parameters);
-            return redirectUri;
+            return fbOAuthCient.GetLoginUrl(parameters);
         }
 
 
@@ -66,10 +65,7 @@ namespace ITraveller.InternetCommunicator
                 if (oauthResult.IsSuccess)
                 {
                     var config = new FacebookConfig();
-                   
-                    {
-                        config.AccessToken = oauthResult.AccessToken;
-                    }
+                    config.AccessToken = oauthResult.AccessToken;
                     return config;
                 }
                 else
@@ -95,7 +91,7 @@ namespace ITraveller.InternetCommunicator
                 var result = (JsonArray)fb.Query("select aid,name,object_id,link from album where owner=me()");
                 var albums = new List<FacebookAlbum>();
                 string imgurlFormat = ConfigurationSettings.AppSettings["FacebookAlbumPictureUrl"] ?? "https://graph.facebook.com/{0}/picture?access_token={1}";
-                foreach (JsonObject obj in (List<object>)result)
+                foreach (JsonObject obj in result)
                 {
                     var album = new FacebookAlbum();
                     album.AlbumName = ((string)obj["name"]);
@@ -295,8 +291,7 @@ namespace ITraveller.InternetCommunicator
                                 @params, HttpMethod.Post);
                             // The id returned by the upload becomes FacebookObject_Id and is added
                             // to the object_id filter for the follow-up query.
-                            string photo_id = (string)((JsonObject)uploadResult)["id"];
-                            photosToUpload[i].FacebookObject_Id = photo_id;
+                            photosToUpload[i].FacebookObject_Id = (string)((JsonObject)uploadResult)["id"];
                             sbPhotoObjectId.Append(orClause + " object_id=" + photosToUpload[i].FacebookObject_Id);
                             orClause = " OR ";
                         }

@@ -51,8 +51,7 @@ namespace ITraveller.Persistance
 
         private IList<TEntity> Query<TEntity>() where TEntity : class
         {
-            IList<TEntity> res = Context.Query<TEntity>();
-            return res;
+            return Context.Query<TEntity>();
         }
 
         #region IRepository
@@ -64,8 +63,7 @@ namespace ITraveller.Persistance
 
         public IList<TEntity> GetAll<TEntity>(TEntity entity) where TEntity : class
         {
-            IList<TEntity> res = Context.QueryByExample(entity).Cast<TEntity>().ToList();
-            return res;
+            return Context.QueryByExample(entity).Cast<TEntity>().ToList();
         }
 
         /// <summary>

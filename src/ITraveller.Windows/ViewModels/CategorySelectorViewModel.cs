@@ -133,8 +133,7 @@ namespace ITraveller.Windows.ViewModels
                 // backslash.
                 string fileName = files[0];
                 string[] directory = fileName.Split('\\');
-                string tempStr = directory[directory.Length-2];
-                return tempStr;
+                return directory[directory.Length-2];
              }
             return null;
         }
@@ -146,8 +145,7 @@ namespace ITraveller.Windows.ViewModels
         {
             if (args.Data.GetDataPresent(DataFormats.FileDrop, true))
             {
-                string[] files = args.Data.GetData(DataFormats.FileDrop, true) as string[];
-                return files;
+                return args.Data.GetData(DataFormats.FileDrop, true) as string[];
             }
             return null;
         }

@@ -208,7 +208,7 @@ namespace ITraveller.Windows.ViewModels
                 }
                 else
                 {
-                    int syncCount = await flickrService.SyncWithFlickr();
+                    await flickrService.SyncWithFlickr();
                     // Not awaited; the reload keeps its own busy state, and errors in it are
                     // handled there.
                     LoadFlickrSets();

@@ -129,7 +129,6 @@ namespace ITraveller.Windows.ViewModels
             observablePhotos.Subscribe(p =>
             {
                 p.LoadThumbnail();
-                p.PhotoThumbNail = p.PhotoThumbNail;
                 // Loaded photos are marked Updated so that saving them again writes back the stored
                 // entries.
                 p.EntityStatus = EntityStatus.Updated;

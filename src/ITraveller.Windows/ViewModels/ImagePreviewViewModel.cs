@@ -63,8 +63,6 @@ namespace ITraveller.Windows.ViewModels
         /// </summary>
         public void Handle(ThumbnailImageChanged message)
         {
-            IPhotoService photoService = new PhotoService();
-
             _photoToView = message.GetCurrentPhoto();
             if (_photoToView != null)
             {

@@ -1,9 +1,0 @@
-namespace ITraveller.ApplicationLogic
-{
-    /// <summary>
-    /// Marks the service that stores local photos.
-    /// </summary>
-    public interface IPhotoService
-    {
-    }
-}
